@@ -1,0 +1,10 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace JallaTia.WpfClasses.Models
+{
+    public class Entity
+    {
+        [Key]
+        public int Id { get; set; }
+    }
+}

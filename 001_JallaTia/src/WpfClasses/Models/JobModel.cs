@@ -1,0 +1,9 @@
+namespace JallaTia.WpfClasses.Models
+{
+    public class JobModel
+    {
+        public int ID { get; set; }
+
+        public string JobTilte { get; set; }
+    }
+}

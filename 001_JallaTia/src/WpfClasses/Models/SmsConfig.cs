@@ -1,0 +1,7 @@
+namespace JallaTia.WpfClasses.Models
+{
+    public class SmsConfig : Entity
+    {
+        public string ReceiverPhoneNumber { get; set; }
+    }
+}
