@@ -195,7 +195,7 @@ namespace JallaTia.Classes
             var request = new RestRequest("api/JobInfo");
             request.Method = Method.POST;
             jobinfo.Email = email;
-            request.RequestFormat = DataFormat.Json;
+            request.RequestFormat = RestSharp.DataFormat.Json;
             request.AddJsonBody(jobinfo);
             return client.Execute(request);
         }

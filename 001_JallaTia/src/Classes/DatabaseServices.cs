@@ -1,9 +1,5 @@
 using JallaTia.WpfClasses.GartevelMessageBox;
-using JallaTia.WpfClasses.LanguageWindows;
 using JallaTia.WpfClasses.Models;
-using JallaTia.WpfClasses.Pages.AddEditPage.ServerPageSpace;
-using JallaTia.WpfClasses.Pages.HomePageSpase;
-using JallaTia.WpfClasses.PopUp;
 using JallaTia.WpfClasses.Services;
 using RestSharp;
 using System;

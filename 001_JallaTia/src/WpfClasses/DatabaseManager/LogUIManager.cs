@@ -13,7 +13,7 @@ namespace JallaTia.WpfClasses.DatabaseManager
     {
         public ListBox lbMainLog;
         ProgressBar ProgressBarValue;
-        public LogUIManager(ListBox _listbox, ProgressBar _ProgressBarValue)
+        public LogUIManager(ListBox _listbox, ProgressBar _ProgressBarValue = null)
         {
             lbMainLog = _listbox;
             ProgressBarValue = _ProgressBarValue;
@@ -65,7 +65,8 @@ namespace JallaTia.WpfClasses.DatabaseManager
             {
                 Application.Current.Dispatcher.Invoke((Action)(() =>
                 {
-                    ProgressBarValue.Value = ValueProcess;
+                    if (ProgressBarValue != null)
+                        ProgressBarValue.Value = ValueProcess;
                 }));
             }
             catch (Exception ex)

@@ -16,7 +16,6 @@ using MongoDB.Driver.Core.Clusters;
 using telegram;
 using JallaTia.WpfClasses.Models;
 using System.Collections;
-using JallaTia.WpfClasses.Classes.UserControlList;
 using JallaTia.WpfClasses.UserControls;
 using JallaTia.Classes;
 

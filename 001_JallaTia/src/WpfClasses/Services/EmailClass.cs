@@ -7,7 +7,6 @@ using System.Windows;
 using System.Diagnostics;
 
 using JallaTia.Properties;
-using JallaTia.WpfClasses.Classes.UserControlList;
 using JallaTia.Classes;
 using JallaTia.WpfClasses.Models;
 using System.Linq;

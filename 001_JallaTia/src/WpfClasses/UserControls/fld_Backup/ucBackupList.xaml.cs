@@ -58,6 +58,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_Backup
 
         public void LoadDataToGrids()
         {
+            grdHeaderInformation.ItemsSource = new List<BackupUserHeaderViewModel> { LoadHeader() };
             #region Fill Backup Grid
             var BackupList = LoadBackups();
             grdBackupList.ItemsSource = null;

@@ -11,7 +11,6 @@ using JallaTia.Core;
 using JallaTia.WpfClasses.GartevelMessageBox;
 using JallaTia.WpfClasses.Models;
 using JallaTia.WpfClasses.Services;
-using JallaTia.WpfClasses.UserControls.fld_ucTime;
 using JallaTia.WpfClasses.WindowPage.fld_WinConnentServer;
 using JallaTia.WpfClasses.WindowPage.fld_WinCredentialManagement;
 using JallaTia.WpfClasses.WindowPage.fld_WinSelectDataBase;
