@@ -18,85 +18,98 @@ namespace BackupService.Classes
             Task.Run(() => new ConnectToApi().SendJobInfo(ConstantVariable.Email, jobInfo));
         }
 
+        /// <summary>
+        /// The licence check of every backup: false when the e-mail may not take a backup now.
+        /// </summary>
+        private bool CheckLicence(out int checkemail)
+        {
+            checkemail = new ConnectToApi().CheckValidateEmail(ConstantVariable.Email, false);
+
+            if (checkemail == 1)
+            {
+                if (ConstantVariable.IsSaveEventInService)
+                {
+                    new ServiceLogEvents().WriteEvent("ایمیل فعال و دارای اعتبار است" + DateTime.Now);
+                }
+
+                string vvv = new ConnectToApi().GetExpireDate(ConstantVariable.Email);
+
+                if (!String.IsNullOrEmpty(vvv))
+                {
+                    File.WriteAllText(@"C:\BackupService\cfg.dll", vvv);
+                }
+            }
+
+            if (checkemail == 2)
+            {
+                if (ConstantVariable.IsSaveEventInService)
+                {
+                    new ServiceLogEvents().WriteEvent("ایمیل فعال نیست" + DateTime.Now);
+                }
+                return false;
+            }
+
+            if (checkemail == 3)
+            {
+                if (ConstantVariable.IsSaveEventInService)
+                {
+                    new ServiceLogEvents().WriteEvent("تاریخ اعتبار ایمیل به پایان رسیده است" + DateTime.Now);
+                }
+
+                return false;
+            }
+            if (checkemail == 4)
+            {
+                if (ConstantVariable.IsSaveEventInService)
+                {
+                    new ServiceLogEvents().WriteEvent("ایمیل مجاز به استفاده از نرم افزار نیست" + DateTime.Now);
+                }
+
+                return false;
+            }
+            if (checkemail == 5)
+            {
+                if (ConstantVariable.IsSaveEventInService)
+                {
+                    new ServiceLogEvents().WriteEvent("جهت اعتبار سنجی ایمیل سیستم به اینترنت دسترسی نداشت" + DateTime.Now);
+                }
+
+                bool isExistParamesFile = File.Exists(@"C:\BackupService\cfg.dll");
+
+                if (isExistParamesFile)
+                {
+                    string activeTime = File.ReadAllLines(@"C:\BackupService\cfg.dll")[0];
+
+                    new ServiceLogEvents().WriteEvent("ActiveTime" + activeTime + DateTime.Now);
+
+                    if (DateTime.Now.Ticks <= long.Parse(activeTime))
+                    {
+
+                    }
+                    else
+                    {
+                        new ServiceLogEvents().WriteEvent("DateTime.Now.Ticks > long.Parse(ActiveTime)" + activeTime + DateTime.Now);
+
+                        new ServiceLogEvents().WriteEvent("DateTime.Now.Ticks > long.Parse(ActiveTime)" + DateTime.Now.Ticks + DateTime.Now);
+                        return false;
+                    }
+                }
+                else
+                {
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
         public void TakeBackupFromGartevel6(BackupTask model, bool isConnectToInternet)
         {
             try
             {
-                int checkemail = new ConnectToApi().CheckValidateEmail(ConstantVariable.Email, false);
-
-                if (checkemail == 1)
+                if (!CheckLicence(out int checkemail))
                 {
-                    if (ConstantVariable.IsSaveEventInService)
-                    {
-                        new ServiceLogEvents().WriteEvent("ایمیل فعال و دارای اعتبار است" + DateTime.Now);
-                    }
-
-                    string vvv = new ConnectToApi().GetExpireDate(ConstantVariable.Email);
-
-                    if (!String.IsNullOrEmpty(vvv))
-                    {
-                        File.WriteAllText(@"C:\BackupService\cfg.dll", vvv);
-                    }
-                }
-
-                if (checkemail == 2)
-                {
-                    if (ConstantVariable.IsSaveEventInService)
-                    {
-                        new ServiceLogEvents().WriteEvent("ایمیل فعال نیست" + DateTime.Now);
-                    }
                     return;
-                }
-
-                if (checkemail == 3)
-                {
-                    if (ConstantVariable.IsSaveEventInService)
-                    {
-                        new ServiceLogEvents().WriteEvent("تاریخ اعتبار ایمیل به پایان رسیده است" + DateTime.Now);
-                    }
-
-                    return;
-                }
-                if (checkemail == 4)
-                {
-                    if (ConstantVariable.IsSaveEventInService)
-                    {
-                        new ServiceLogEvents().WriteEvent("ایمیل مجاز به استفاده از نرم افزار نیست" + DateTime.Now);
-                    }
-
-                    return;
-                }
-                if (checkemail == 5)
-                {
-                    if (ConstantVariable.IsSaveEventInService)
-                    {
-                        new ServiceLogEvents().WriteEvent("جهت اعتبار سنجی ایمیل سیستم به اینترنت دسترسی نداشت" + DateTime.Now);
-                    }
-
-                    bool isExistParamesFile = File.Exists(@"C:\BackupService\cfg.dll");
-
-                    if (isExistParamesFile)
-                    {
-                        string activeTime = File.ReadAllLines(@"C:\BackupService\cfg.dll")[0];
-
-                        new ServiceLogEvents().WriteEvent("ActiveTime" + activeTime + DateTime.Now);
-
-                        if (DateTime.Now.Ticks <= long.Parse(activeTime))
-                        {
-
-                        }
-                        else
-                        {
-                            new ServiceLogEvents().WriteEvent("DateTime.Now.Ticks > long.Parse(ActiveTime)" + activeTime + DateTime.Now);
-
-                            new ServiceLogEvents().WriteEvent("DateTime.Now.Ticks > long.Parse(ActiveTime)" + DateTime.Now.Ticks + DateTime.Now);
-                            return;
-                        }
-                    }
-                    else
-                    {
-                        return;
-                    }
                 }
 
                 bool isConnectedToInternet = CheckGoogleInternet();
@@ -262,6 +275,102 @@ namespace BackupService.Classes
                 else
                 {
                     new WindowsService().WriteOnServiceErrorLogFile(new WindowsService().GetServiceExceptionFilePath(false), "RoleId:"+model.RoleId + " ConnectToInternet:" + isConnectToInternet);
+                }
+            }
+            catch (Exception ex)
+            {
+                ClassExceptions.exception(ex);
+            }
+        }
+
+        public void TakeBackupFromSqlServer(BackupTask model, bool isConnectToInternet)
+        {
+            try
+            {
+                if (!CheckLicence(out _))
+                {
+                    return;
+                }
+
+                JobInfo job = new JobInfo { Email = ConstantVariable.Email, Schedule = true, BackupType = false };
+
+                Setting setting = new DatabaseServices().LoadSetting(false);
+
+                ConstantVariable.DeleteTempData = setting.DeleteTempData;
+                ConstantVariable.SystemShutDown = setting.SystemShutDown.GetValueOrDefault();
+                ConstantVariable.DeleteOldBackup = setting.DeleteOldBackup.GetValueOrDefault();
+
+                if (ConstantVariable.IsSaveEventInService)
+                {
+                    new ServiceLogEvents().WriteEvent("شروع عملیات پشتیبان گیری از پایگاه داده", "RoleID : " + model.RoleId, "IsConnectToInternet : " + isConnectToInternet);
+                }
+
+                List<SendBackupModel> backups = new BackupAndCompressSql().Create(model.TaskID, new PersianDate().ChangeToPersianDate(DateTime.Now), setting.SendReportToTelegram, job, false);
+
+                if (backups == null || backups.Count == 0)
+                {
+                    return;
+                }
+
+                List<SendBackupModel> toServer = backups.Where(y => y.SendToServer).ToList();
+                if (toServer.Count > 0 && isConnectToInternet)
+                {
+                    job.SendBackupToServer = 1;
+                    string customMessage = new DatabaseServices().GetCustomMessage(model.TaskID);
+                    TaskModel task = new DatabaseServices().GetTask(model.TaskID);
+                    string token = new DatabaseServices().GetToken(model.TaskID);
+                    if (new SendBackupManager().SendToServer(toServer, model.Email, setting.SendReportToTelegram, job, false, task.IsSendSms ?? false, customMessage, token))
+                    {
+                        job.SendBackupToServer = 2;
+                    }
+                }
+                else
+                {
+                    job.SendBackupToServer = 0;
+                }
+
+                List<SendBackupModel> toEmail = backups.Where(y => y.SendToEmail).ToList();
+                if (toEmail.Count > 0 && isConnectToInternet)
+                {
+                    job.SendBackupToEmail = 1;
+                    string message = "فایل پشتیبان را میتوانید از قسمت ضمیمه دانلود کنید";
+                    if (new SendBackupManager().SendToEmail(message, toEmail, setting.SendReportToTelegram, job, false))
+                    {
+                        job.SendBackupToEmail = 2;
+                    }
+                }
+                else
+                {
+                    job.SendBackupToEmail = 0;
+                }
+
+                List<string> toTelegram = backups.Where(y => y.SendToTelegram).Select(y => y.ZipPath).ToList();
+                if (toTelegram.Count > 0 && isConnectToInternet)
+                {
+                    job.SendBackupToTelegram = 1;
+                    if (new SendBackupManager().SendToTelegram(toTelegram, false))
+                    {
+                        job.SendBackupToTelegram = 2;
+                    }
+                }
+                else
+                {
+                    job.SendBackupToTelegram = 0;
+                }
+
+                if (ConstantVariable.DeleteTempData)
+                {
+                    Directory.Delete(Path.Combine(Environment.CurrentDirectory, "TempData"), true);
+                }
+
+                if (isConnectToInternet)
+                {
+                    SendJobInfo(job);
+                }
+
+                if (ConstantVariable.SystemShutDown && TaskISLast(model.TaskID))
+                {
+                    ShutDownPC();
                 }
             }
             catch (Exception ex)

@@ -1,4 +1,5 @@
 using System;
+using Topshelf;
 
 namespace BackupService.ServiceClasses
 {

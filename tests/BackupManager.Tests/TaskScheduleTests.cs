@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BackupService.Classes;
+using BackupService.QuartzClasses;
+using Quartz;
+using Xunit;
+
+namespace BackupManager.Tests
+{
+    public class TaskScheduleTests
+    {
+        private static string DailyTrigger(IScheduler scheduler, string taskTitle)
+        {
+            var trigger = scheduler.GetTriggersOfJob(new JobKey("TaskSchedule" + taskTitle, "group1")).SingleOrDefault() as ICronTrigger;
+            return trigger?.CronExpressionString;
+        }
+
+        [Fact]
+        public void SchedulesEachTaskDailyAtItsHourAndMinute()
+        {
+            var tasks = new List<BackupTask>
+            {
+                new BackupTask { TaskID = 1, TaskTitle = "Shop", IsBackupFromSql = true, ScheduleTime = new DateTime(2026, 1, 1, 6, 30, 0) },
+                new BackupTask { TaskID = 2, TaskTitle = "Files", ScheduleTime = new DateTime(2026, 1, 1, 22, 15, 0) }
+            };
+            IScheduler scheduler = new TaskSchedule(tasks).Run();
+            try
+            {
+                Assert.True(scheduler.IsStarted);
+                Assert.Equal("0 30 6 ? * *", DailyTrigger(scheduler, "Shop"));
+                Assert.Equal("0 15 22 ? * *", DailyTrigger(scheduler, "Files"));
+            }
+            finally
+            {
+                scheduler.Shutdown();
+            }
+        }
+
+        [Fact]
+        public void SkipsATaskWithoutScheduleTimeAndSchedulesTheOthers()
+        {
+            var tasks = new List<BackupTask>
+            {
+                new BackupTask { TaskID = 1, TaskTitle = "NoTime" },
+                new BackupTask { TaskID = 2, TaskTitle = "Night", ScheduleTime = new DateTime(2026, 1, 1, 23, 5, 0) }
+            };
+            IScheduler scheduler = new TaskSchedule(tasks).Run();
+            try
+            {
+                Assert.Null(DailyTrigger(scheduler, "NoTime"));
+                Assert.Equal("0 5 23 ? * *", DailyTrigger(scheduler, "Night"));
+            }
+            finally
+            {
+                scheduler.Shutdown();
+            }
+        }
+    }
+}
