@@ -14,29 +14,21 @@ using Forms = System.Windows.Forms;
 using JallaTia.WpfClasses.Models;
 using JallaTia.WpfClasses.UserControls.fld_ucJob;
 using JallaTia.WpfClasses.UserControls.fld_Backup;
-using JallaTia.WpfClasses.UserControls.fld_Statistic;
 using JallaTia.WpfClasses.WindowPage;
-using JallaTia.WpfClasses.WindowPage.fld_ManageData;
 using System.Windows.Threading;
 using JallaTia.WpfClasses.GartevelMessageBox;
 using System.IO;
 using System.Diagnostics;
 using System.ServiceProcess;
 using JallaTia.WpfClasses.DatabaseManager;
-using JallaTia.WpfClasses.UserControls.fld_Support;
 using RestSharp;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
 using ComboBox = System.Windows.Controls.ComboBox;
-using JallaTia.WpfClasses.Common.Convertors;
 using System.Windows.Interop;
-using JallaTia.WpfClasses.Services.SoftChoice;
 using JallaTia.WpfClasses.WindowPage.fld_CustomMessage;
 using System.ComponentModel;
-using JallaTia.WpfClasses.Services.FtpService;
 using BackupManager.Classes;
-using BackupToCloud.Api;
-using JallaTia.WpfClasses.Common;
 
 namespace BackupManager
 {
@@ -115,34 +107,7 @@ namespace BackupManager
                     pbStatus.Maximum = new SpaceCapacityManagerClass().GetSpace(ConstantVariable.Email);
                 }
 
-                try
-                {
-
-                    if (new WindowsService().GetServiceStatus() == ServiceControllerStatus.Running)
-                    {
-                        btnRun.Visibility = Visibility.Hidden;
-                        btnTimersTest.Visibility = Visibility.Hidden;
-                        btnTimersStop.Visibility = Visibility.Visible;
-                        btnTimersStop.ToolTip = "سرویس پشتیبان گیری فعال است";
-                        txbStartService.Visibility = Visibility.Visible;
-                        txbStopService.Visibility = Visibility.Hidden;
-                    }
-                    else if (new WindowsService().GetServiceStatus() == ServiceControllerStatus.Stopped)
-                    {
-                        btnTimersStop.Visibility = Visibility.Hidden;
-                        btnTimersTest.Visibility = Visibility.Visible;
-                        btnTimersTest.ToolTip = "سرویس پشتیبان گیری غیرفعال است";
-                        txbStartService.Visibility = Visibility.Hidden;
-                        txbStopService.Visibility = Visibility.Visible;
-                    }
-
-
-                }
-                catch (Exception ex)
-                {
-                    ClassExceptions.exception(ex);
-                    csGartevelMessageBox.Show(ex.Message);
-                }
+                ShowServiceStatus();
 
             }
             catch (Exception ex)
@@ -151,6 +116,39 @@ namespace BackupManager
                 csGartevelMessageBox.Show(ex.Message);
             }
 
+        }
+
+        private void ShowServiceStatus()
+        {
+            try
+            {
+
+                if (new WindowsService().GetServiceStatus() == ServiceControllerStatus.Running)
+                {
+                    btnRun.Visibility = Visibility.Hidden;
+                    btnTimersTest.Visibility = Visibility.Hidden;
+                    btnTimersStop.Visibility = Visibility.Visible;
+                    btnTimersStop.ToolTip = "سرویس پشتیبان گیری فعال است";
+                    txbStartService.Visibility = Visibility.Visible;
+                    txbStopService.Visibility = Visibility.Hidden;
+                }
+                else if (new WindowsService().GetServiceStatus() == ServiceControllerStatus.Stopped)
+                {
+                    btnRun.Visibility = Visibility.Visible;
+                    btnTimersStop.Visibility = Visibility.Hidden;
+                    btnTimersTest.Visibility = Visibility.Visible;
+                    btnTimersTest.ToolTip = "سرویس پشتیبان گیری غیرفعال است";
+                    txbStartService.Visibility = Visibility.Hidden;
+                    txbStopService.Visibility = Visibility.Visible;
+                }
+
+
+            }
+            catch (Exception ex)
+            {
+                ClassExceptions.exception(ex);
+                csGartevelMessageBox.Show(ex.Message);
+            }
         }
 
         private void menuItem3_Click(object Sender, Forms.MouseEventArgs e)
@@ -565,7 +563,7 @@ namespace BackupManager
             {
                 new DatabaseServices().EditSettingSavedLog(chkIsActivLog.IsChecked.Value);
                 ConstantVariable.ISActiveLog = true;
-                LogsDeveloperManagmentClass.ISActiveLogService = true;
+                telegram.LogsDeveloperManagmentClass.ISActiveLogService = true;
             }
             catch (Exception ex)
             {
@@ -579,7 +577,7 @@ namespace BackupManager
             {
                 new DatabaseServices().EditSettingSavedLog(chkIsActivLog.IsChecked.Value);
                 ConstantVariable.ISActiveLog = false;
-                LogsDeveloperManagmentClass.ISActiveLogService = false;
+                telegram.LogsDeveloperManagmentClass.ISActiveLogService = false;
             }
             catch (Exception ex)
             {
@@ -652,12 +650,14 @@ namespace BackupManager
 
         private void btnRun_Click(object sender, RoutedEventArgs e)
         {
-
+            new WindowsService().StartService();
+            ShowServiceStatus();
         }
 
         private void btnPuse_Click(object sender, RoutedEventArgs e)
         {
-
+            new WindowsService().StopService();
+            ShowServiceStatus();
         }
 
         private void chkDeleteTempData_Checked(object sender, RoutedEventArgs e)

@@ -44,6 +44,7 @@ namespace JallaTia.Classes
         public static bool GoldVersion { get; set; }
         public static bool SilverVersion { get; set; }
         public static bool FreeVersion { get; set; }
+        public static int TaskCount { get; set; }
         public static bool TurnServerOff = false;
         public static bool TurnEmailOff = false;
         public static bool TurnTelegramOff = true;

@@ -14,7 +14,7 @@ namespace JallaTia.Classes
 {
     public class DatabaseServices
     {
-        public Setting LoadSetting(bool callFromUI)
+        public Setting LoadSetting(bool callFromUI = true)
         {
             try
             {
@@ -319,7 +319,7 @@ namespace JallaTia.Classes
         /// <summary>
         /// بررسی میکند که ایا شناسه تسک مورد نظر وجود دارد یا خیر
         /// </summary>
-        public bool IsExistThisTask(int taskId, bool callFromUI)
+        public bool IsExistThisTask(int taskId, bool callFromUI = true)
         {
             try
             {
@@ -369,7 +369,8 @@ namespace JallaTia.Classes
                             y => new JobModel
                             {
                                 ID = y.TaskID,
-                                JobTilte = y.TaskTitle
+                                JobTilte = y.TaskTitle,
+                                SendServerType = y.TypeSend
                             })
                             .ToList();
                     return headerList;

@@ -5,5 +5,7 @@ namespace JallaTia.WpfClasses.Models
         public int ID { get; set; }
 
         public string JobTilte { get; set; }
+
+        public int? SendServerType { get; set; }
     }
 }

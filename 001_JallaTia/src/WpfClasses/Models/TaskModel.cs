@@ -26,5 +26,6 @@ namespace JallaTia.WpfClasses.Models
         public bool? IsSendSms { get; set; }
         public string CustomMessage { get; set; }
         public string TokenStr { get; set; }
+        public int? TypeSend { get; set; }
     }
 }

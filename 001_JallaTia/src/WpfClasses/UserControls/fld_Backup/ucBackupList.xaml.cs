@@ -21,7 +21,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_Backup
             LoadDataToGrids();
         }
 
-        BackupUserHeaderViewModel LoadHeader()
+        public static BackupUserHeaderViewModel LoadHeader()
         {
             #region GetHeaderFromBackupServer
             var headerClient = new RestClient("http://backup.example/");

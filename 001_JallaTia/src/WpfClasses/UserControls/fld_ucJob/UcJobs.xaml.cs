@@ -35,6 +35,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
         public string SelectPath;
         public List<TaskModel> lstTasks = new List<TaskModel>();
         public long Token { get; set; }
+        public int TypeSend { get; set; }
         public ucJobs(int _taskId)
         {
             InitializeComponent();
@@ -43,9 +44,10 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
             ChkIsBackupFromGartevel.Content = "SQL SERVER";
         }
 
-        public ucJobs(bool IsBackupfromsql, int _taskId, string servernameCon, string usernameCon, string passwordCon, List<DatabaseModel> DatabaseNames, List<DestinationModel> DestinationName, string SourcePathAppBackup, DestinationModel DestionationPathAppBackup, string taskTitle, bool HasShedule, DateTime? ScheduleTime, bool SendTOServer, bool SendToEmail, bool SendToTelegram, bool sendReportToTelegram, bool isSendSMS)
+        public ucJobs(bool IsBackupfromsql, int _taskId, string servernameCon, string usernameCon, string passwordCon, List<DatabaseModel> DatabaseNames, List<DestinationModel> DestinationName, string SourcePathAppBackup, DestinationModel DestionationPathAppBackup, string taskTitle, bool HasShedule, DateTime? ScheduleTime, bool SendTOServer, bool SendToEmail, bool SendToTelegram, bool sendReportToTelegram, bool isSendSMS, int typeSend)
         {
             InitializeComponent();
+            TypeSend = typeSend;
             LoaducJobs(IsBackupfromsql, _taskId, servernameCon, usernameCon, passwordCon, DatabaseNames, DestinationName, SourcePathAppBackup, DestionationPathAppBackup, taskTitle, HasShedule, ScheduleTime, SendTOServer, SendToEmail, SendToTelegram, isSendSMS);
             ActiveStartEvent = true;
         }
