@@ -39,6 +39,12 @@ namespace DevExpress.Xpf.Grid
         public GridControl()
         {
             Content = grid;
+            // A click anywhere in a row, a cell's button too, selects that row.
+            grid.PreviewMouseLeftButtonDown += (sender, e) =>
+            {
+                if (ItemsControl.ContainerFromElement(grid, e.OriginalSource as DependencyObject) is DataGridRow row)
+                    grid.SelectedItem = row.Item;
+            };
         }
 
         public AutoGenerateColumnsMode AutoGenerateColumns { get; set; }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using BackupService.Classes;
 using BackupService.QuartzClasses;
@@ -8,7 +10,7 @@ using Xunit;
 
 namespace BackupManager.Tests
 {
-    public class TaskScheduleTests
+    public class BackupServiceTests
     {
         private static string DailyTrigger(IScheduler scheduler, string taskTitle)
         {
@@ -54,6 +56,28 @@ namespace BackupManager.Tests
             finally
             {
                 scheduler.Shutdown();
+            }
+        }
+
+        [Fact]
+        public void ServiceHostStartsInConsoleMode()
+        {
+            var info = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BackupService.exe") + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardInput = true
+            };
+            var host = Process.Start(info);
+            try
+            {
+                string line;
+                do { line = host.StandardOutput.ReadLine(); } while (line != null && !line.Contains("service is now running"));
+                Assert.Equal("The GartevelBackup service is now running, press Control+C to exit.", line);
+            }
+            finally
+            {
+                host.Kill();
             }
         }
     }
