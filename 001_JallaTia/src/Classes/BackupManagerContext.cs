@@ -5,6 +5,11 @@ namespace JallaTia.Classes
 {
     public class BackupManagerContext : DbContext
     {
+        static BackupManagerContext()
+        {
+            System.Data.Entity.Database.SetInitializer(new BackupManagerInitializer());
+        }
+
         public BackupManagerContext() : base(ConstantVariable.DataBaseConnectionString)
         {
         }
