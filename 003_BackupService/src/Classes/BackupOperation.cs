@@ -305,7 +305,7 @@ namespace BackupService.Classes
                     new ServiceLogEvents().WriteEvent("شروع عملیات پشتیبان گیری از پایگاه داده", "RoleID : " + model.RoleId, "IsConnectToInternet : " + isConnectToInternet);
                 }
 
-                List<SendBackupModel> backups = new BackupAndCompressSql().Create(model.TaskID, new PersianDate().ChangeToPersianDate(DateTime.Now), setting.SendReportToTelegram, job, false);
+                List<SendBackupModel> backups = new BackupAndCompressSql().Create(model.TaskID, new PersianDate().ChangeToPersianDate(DateTime.Now), setting.SendReportToTelegram, job, false)?.Where(y => y != null).ToList();
 
                 if (backups == null || backups.Count == 0)
                 {
