@@ -12,7 +12,7 @@ namespace BackupManager.Tests
 
         private string DataFolder(string db) => Path.Combine(home, ".config", "syvilin", "instadub" + db);
 
-        private Process StartMonitor(string db)
+        private Process StartMonitor(string db, string answers = "")
         {
             var info = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Instadubmonitor.exe") + "\" " + db)
             {
@@ -23,6 +23,7 @@ namespace BackupManager.Tests
             info.EnvironmentVariables["HOME"] = home;
             info.EnvironmentVariables.Remove("XDG_CONFIG_HOME");
             var process = Process.Start(info);
+            process.StandardInput.Write(answers);
             process.StandardInput.Close();
             return process;
         }
@@ -60,6 +61,16 @@ namespace BackupManager.Tests
             string output = monitor.StandardOutput.ReadToEnd();
             Assert.True(monitor.WaitForExit(10000));
             Assert.Contains("Please run instadub before the monitor", output);
+        }
+
+        [Fact]
+        public void WithoutArgumentAsksForTheDatabaseAgainAfterABadAnswer()
+        {
+            var monitor = StartMonitor("", "maybe\ny\nshop\n");
+            string output = monitor.StandardOutput.ReadToEnd();
+            Assert.True(monitor.WaitForExit(10000));
+            Assert.Contains("Bad input: maybe", output);
+            Assert.Contains("AppData: " + DataFolder("shop"), output);
         }
 
         public void Dispose()
