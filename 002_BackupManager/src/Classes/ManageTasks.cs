@@ -33,7 +33,8 @@ namespace BackupManager.Classes
 
         /// <summary>
         /// Throws when the editor lacks what its kind of task needs: a program-folder task its source and
-        /// destination, a SQL Server task its server, databases and destinations.
+        /// destination, a SQL Server task its server, databases and destinations. A task left as it was
+        /// created, with none of them, may be left.
         /// </summary>
         public static void GuardAgainstNotCompletedRequiredFields(string pathGartevel6, string nameServer, string destinationGartevel6,
             List<DatabaseModel> databases, List<DestinationModel> addresses)
@@ -43,14 +44,15 @@ namespace BackupManager.Classes
                 if (string.IsNullOrWhiteSpace(pathGartevel6) || string.IsNullOrWhiteSpace(destinationGartevel6))
                     throw new InvalidOperationException(" .لطفا تمام موارد را وارد کنید");
             }
-            else if (string.IsNullOrWhiteSpace(nameServer) || databases.Count == 0 || addresses.Count == 0)
+            else if ((string.IsNullOrWhiteSpace(nameServer) || databases.Count == 0 || addresses.Count == 0)
+                     && !(string.IsNullOrWhiteSpace(nameServer) && databases.Count == 0 && addresses.Count == 0))
             {
                 throw new InvalidOperationException(" .یرای گرفتن فایل پشتیبان باید تمام موارد زیر را وارد کنید");
             }
         }
 
         /// <summary>
-        /// Saves the editor's fields to the task, as the editor's own Save does.
+        /// Saves the editor's fields to the editor's own task, as the editor's own Save does.
         /// </summary>
         public static void EditPreviousTask(ucJobs uci, JobModel job, List<DatabaseModel> databases, List<DestinationModel> addresses)
         {
@@ -66,7 +68,7 @@ namespace BackupManager.Classes
                 : null;
             bool? isSendSms = isBackupFromGartevel ? uci.chkIsSendSms.IsChecked : databases.FirstOrDefault()?.SendSMS;
 
-            new DatabaseServices().EditTask(!isBackupFromGartevel, job.ID, uci.txbTaskName.Text.Trim(),
+            new DatabaseServices().EditTask(!isBackupFromGartevel, uci.TaskID, uci.txbTaskName.Text.Trim(),
                 isBackupFromGartevel ? "" : uci.NameServer, isBackupFromGartevel ? "" : uci.UserName, isBackupFromGartevel ? "" : uci.Password,
                 isBackupFromGartevel ? new List<DatabaseModel>() : databases, isBackupFromGartevel ? new List<DestinationModel>() : addresses,
                 isBackupFromGartevel ? uci.txbPathGartevel6.Text.Trim() : "", destinationGartevel6,
