@@ -78,6 +78,11 @@ namespace BackupManager
 
                 ConstantVariable.Email = user.Email;
                 ConstantVariable.UserID = user.UserId.ToString();
+                if (checkValue == 1)
+                {
+                    var enableApp = new EnableAppClass();
+                    enableApp.SendMACIdToServer(ConstantVariable.UserID, enableApp.GetMACAddressFromCurrentPC() + enableApp.GetHardSerialNumber());
+                }
                 SetVersion(user.RoleId);
                 new MainWindow().Show();
                 Close();

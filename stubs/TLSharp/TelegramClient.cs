@@ -105,7 +105,12 @@ namespace TLSharp.Core
             if (!IsUserAuthorized()) throw new InvalidOperationException("AUTH_KEY_UNREGISTERED");
         }
 
-        private static string Digits(string phone) => new string((phone ?? "").Where(char.IsDigit).ToArray());
+        /// <summary>The number as Telegram keeps it: digits only, without the international 00.</summary>
+        private static string Digits(string phone)
+        {
+            string digits = new string((phone ?? "").Where(char.IsDigit).ToArray());
+            return digits.StartsWith("00") ? digits.Substring(2) : digits;
+        }
 
         private static int UserId(string phone) => (int)(long.Parse(phone) % int.MaxValue);
 

@@ -14,7 +14,7 @@ namespace JallaTia.WpfClasses.Services
             {
                 using (var context = new BackupManagerContext())
                 {
-                    var qrySmsConfig = context.SmsConfig.FirstOrDefault(m => m.ReceiverPhoneNumber == phoneNumber);
+                    var qrySmsConfig = context.SmsConfig.FirstOrDefault();
                     if (qrySmsConfig == null)
                     {
                         var smsConfig = new SmsConfig();
