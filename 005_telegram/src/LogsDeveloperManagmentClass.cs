@@ -30,14 +30,14 @@ namespace telegram
             {
                 IsActiveCreateLogMethod = true;
 
-                foreach (var log in lstLog)
+                foreach (var log in lstLog.ToList())
                 {
                     string res = "";
                     try
                     {
                         if (ISActiveLogService)
                         {
-                            foreach (var value in log.args)
+                            foreach (var value in log.args ?? new object[0])
                             {
                                 if (value != null)
                                 {
@@ -50,7 +50,7 @@ namespace telegram
                             {
                                 using (System.IO.StreamWriter sw = new System.IO.StreamWriter(path, true))
                                 {
-                                    sw.WriteLine("1" + " - Address:" + log.pathClass + "      Method Name:" + log.caller + "      LineNumber:" + log.lineNumber + "     Message: _-_(" + LogMessage + ")-_-    All Arguments:(" + res + ")   " + DateTime.Now.ToString("yyyy/MM/ddd hh:mm:ss"));
+                                    sw.WriteLine("1" + " - Address:" + log.pathClass + "      Method Name:" + log.caller + "      LineNumber:" + log.lineNumber + "     Message: _-_(" + log.logMessage + ")-_-    All Arguments:(" + res + ")   " + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
                                 }
                             }
                             else
@@ -59,7 +59,7 @@ namespace telegram
                                 using (System.IO.StreamWriter sw = System.IO.File.AppendText(path))
                                 {
                                     string number = ((lines.Count()) + 1).ToString();
-                                    sw.WriteLine(number + " - Address:" + log.pathClass + "      Method Name:" + log.caller + "       LineNumber:" + log.lineNumber + "    Message: _-_(" + log.logMessage + ")-_-    All Arguments:(" + res + ")   " + DateTime.Now.ToString("yyyy/MM/ddd hh:mm:ss"));
+                                    sw.WriteLine(number + " - Address:" + log.pathClass + "      Method Name:" + log.caller + "       LineNumber:" + log.lineNumber + "    Message: _-_(" + log.logMessage + ")-_-    All Arguments:(" + res + ")   " + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
                                 }
                             }
 

@@ -43,7 +43,7 @@ namespace telegram
             var next = LastSend.Add(gap);
             if (DateTime.Now < next)
             {
-                Thread.Sleep(20000);
+                await Task.Delay(20000);
             }
             LastSend = DateTime.Now;
 
@@ -67,10 +67,13 @@ namespace telegram
                        .Cast<TLUser>()
                        .FirstOrDefault(x => x.Phone == phone);
 
-                        var fileResult = await client.UploadFile(Path.GetFileName(PathFile), new StreamReader(PathFile));
-                        var fileName = Path.GetFileName(PathFile);
+                        using (var reader = new StreamReader(PathFile))
+                        {
+                            var fileResult = await client.UploadFile(Path.GetFileName(PathFile), reader);
+                            var fileName = Path.GetFileName(PathFile);
 
-                        await client.SendUploadedDocument(new TLInputPeerUser { UserId = TLTelegramUserCurrentNumber.Id }, fileResult,fileName , "zip", new TLVector<TLAbsDocumentAttribute>());
+                            await client.SendUploadedDocument(new TLInputPeerUser { UserId = TLTelegramUserCurrentNumber.Id }, fileResult,fileName , "zip", new TLVector<TLAbsDocumentAttribute>());
+                        }
                     }
                     else
                     {
@@ -109,24 +112,7 @@ namespace telegram
                     IsActiveSendFileMethod = false;
                     SendFile(phone, apiHash, apiId, callFromUI);
                 }
-                else
-                {
-                    IsActiveSendFileMethod = false;
-
-                    var notificationLibraryAssembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(y => y.GetName().Name.Equals("JallaTia"))?.Location;
-
-                    if (!string.IsNullOrEmpty(notificationLibraryAssembly))
-                    {
-                        dynamic notificationInstance = Activator.CreateInstanceFrom(notificationLibraryAssembly, "JallaTia.Classes.Notification").Unwrap();
-                        notificationInstance?.GetType().InvokeMember("SendEmailAndSms", BindingFlags.InvokeMethod, null, notificationInstance,
-                            new object[]
-                            {
-                                "فایل پشتیبان به تلگرام ارسال نشد",
-                                "ارسال فایل پشتیبان به تلگرام با خطا مواجه شده است لطفا جهت پیگیری از متصل بودن به اینترنت اطمینان حاصل نمایید",callFromUI
-
-                            });
-                    }
-                }
+                // else: the send in progress takes this file from lstPath after its own
             }
             #region catch exceptions
 
@@ -173,8 +159,8 @@ namespace telegram
                         "فایل پشتیبان به تلگرام ارسال نشد",
                         "ارسال فایل پشتیبان به تلگرام با خطا مواجه شده است لطفا جهت پیگیری از متصل بودن به اینترنت اطمینان حاصل نمایید",callFromUI
                         });
-                    lstPath.Clear();
                 }
+                lstPath.Remove(PathFile);
                 #endregion
             }
             #endregion

@@ -91,11 +91,16 @@ namespace telegram
                             .Cast<TLUser>()
                             .FirstOrDefault(x => x.Phone == _number);
 
-                        await client.SendMessageAsync(new TLInputPeerUser() { UserId = user.Id }, _message);
+                        if (user != null)
+                            await client.SendMessageAsync(new TLInputPeerUser() { UserId = user.Id }, _message);
+                        else
+                            LogsDeveloperManagmentClass.CreateLogEvents("شماره در مخاطبین تلگرام یافت نشد", LogsDeveloperManagmentClass.Args(_number));
                     }
                     else
                     {
                         System.Windows.MessageBox.Show("عدم دسترسی به حساب تلگرام");
+                        csSendFile.IsActiveSendMessage = false;
+                        return;
                     }
                     csSendFile.lstMassage.Remove(_message);
                     csSendFile.IsActiveSendMessage = false;
@@ -161,11 +166,11 @@ namespace telegram
                 popupCode.ShowDialog();
                 _TelegramValidation.CloseWin();
 
-                WriteApiAndHash(_apiHash, _apiId.ToString(), _NumberToAuthenticate);
-
                 var code = popupCode.txt1.Text;
 
                 var user = await client.MakeAuthAsync(_NumberToAuthenticate, hash, code);
+
+                WriteApiAndHash(_apiHash, _apiId.ToString(), _NumberToAuthenticate);
 
             }
             catch (Exception ex)

@@ -319,6 +319,7 @@ namespace JallaTia.Classes
                         {
                             new WindowsService().WriteOnServiceErrorLogFile(new WindowsService().GetServiceExceptionFilePath(callFromUI), exception.Message + Environment.NewLine);
                         }
+                        throw;
                     }
 
                 }
@@ -336,6 +337,7 @@ namespace JallaTia.Classes
                     new WindowsService().WriteOnServiceErrorLogFile(new WindowsService().GetServiceExceptionFilePath(callFromUI), exception.Message + Environment.NewLine);
 
                 }
+                throw;
             }
         }
 
@@ -368,7 +370,7 @@ namespace JallaTia.Classes
         {
             try
             {
-                if (File.Exists(path))
+                if (Directory.Exists(Path.Combine(path, backupName)))
                     Directory.Delete(Path.Combine(path, backupName), true);
                 else
                 {

@@ -57,6 +57,7 @@ namespace JallaTia.Classes
             {
                 if (task.ScheduleTime != null)
                 {
+                    jobInfo.Schedule = true;
                     new ServiceLogEvents().WriteEvent("Task Hour :" + task.ScheduleTime.Value.Hour +
                                                       " Task Minute : " +
                                                       task.ScheduleTime.Value.Minute);
@@ -85,7 +86,10 @@ namespace JallaTia.Classes
             {
                 var backup = BackupAndCompress(database, task.ServerInfo, destinationPath, backupDateTime,
                     task.DestinationList, jobInfo, callFromUI);
+                if (backup == null)
+                    continue;
                 backups.Add(backup);
+                jobInfo.SendDatabaseBackupModel.Add(backup);
                 var message = "فایل پشتیبان با نام " + backup.BackupName + " روی سیستم داخلی با موفقیت گرفته شد";
                 if (isSendMessageToTelegram)
                     new Notification().SendToTelegram(message, callFromUI);
@@ -112,6 +116,8 @@ namespace JallaTia.Classes
             {
                 var backup = BackupAndCompress(database, task.ServerInfo, destinationPath, backupDateTime,
                     task.DestinationList, jobInfo, callFromUI);
+                if (backup == null)
+                    continue;
                 backups.Add(backup);
                 jobInfo.SendDatabaseBackupModel.Add(backup);
                 var message = "فایل پشتیبان با نام " + backup.BackupName + " روی سیستم داخلی با موفقیت گرفته شد";
@@ -164,8 +170,10 @@ namespace JallaTia.Classes
             string command = CreateBackupQuery(database.TitleDatabase, destinationPath, backupName);
             string connection = CreateConnectionString(infoConnection.ServerName, infoConnection.UserName,
                 infoConnection.Password);
-            using (var cmd = new SqlCommand(command, new SqlConnection(connection)))
+            using (var sqlConnection = new SqlConnection(connection))
+            using (var cmd = new SqlCommand(command, sqlConnection))
             {
+                cmd.CommandTimeout = 0;
                 cmd.Connection.Open();
                 cmd.ExecuteNonQuery();
                 cmd.Connection.Close();
@@ -248,7 +256,8 @@ namespace JallaTia.Classes
                 new ServiceLogEvents().WriteEvent("Connection is :", backupName);
             }
 
-            using (var cmd = new SqlCommand(command, new SqlConnection(connection)))
+            using (var sqlConnection = new SqlConnection(connection))
+            using (var cmd = new SqlCommand(command, sqlConnection))
             {
                 if (ConstantVariable.IsSaveEventInService)
                 {

@@ -14,12 +14,13 @@ namespace JallaTia.Classes
         {
             try
             {
-                var command = new StringBuilder().Append(gartevel6SourcePath).Append(" ").Append(BackupName).Append(" ")
+                var command = new StringBuilder().Append('"').Append(gartevel6SourcePath).Append("\" \"").Append(BackupName).Append("\" ")
                     .Append("57704").ToString();
                 new ServiceLogEvents().WriteEvent("Command:" + command);
 
-                System.Diagnostics.Process.Start(System.Environment.CurrentDirectory + "\\Compress\\back_gartevel.exe",
-                    command);
+                using (var process = System.Diagnostics.Process.Start(System.Environment.CurrentDirectory + "\\Compress\\back_gartevel.exe",
+                    command))
+                    process.WaitForExit();
                 File.Copy(System.Environment.CurrentDirectory + @"\" + BackupName + ".zip",
                     System.IO.Path.Combine(gartevel6DestinationPath, BackupName + ".zip"));
                 return System.Environment.CurrentDirectory + @"\" + BackupName + ".zip";

@@ -194,14 +194,12 @@ namespace JallaTia.Classes
             {
                 using (var dbCon = new BackupManagerContext())
                 {
-                    var setting = dbCon.Task.FirstOrDefault();
-
-                    if (setting != null)
+                    foreach (var setting in dbCon.Task)
                     {
                         setting.IsSendSms
                             = IsSendSms;
-                        dbCon.SaveChanges();
                     }
+                    dbCon.SaveChanges();
                 }
             }
             catch (Exception ex)
@@ -928,7 +926,7 @@ namespace JallaTia.Classes
                                 lastLog.Status = xi.Attributes["Status"].Value == "True"
                                     ? "Full Sql"
                                     : "Error Sql";
-                                if (!bool.Parse(xi.Attributes["IsBackupFromSql"].Value))
+                                if (!bool.Parse(xi.Attributes["IsBackupFromSql"].Value) && bool.Parse(xi.Attributes["Status"].Value))
                                 {
                                     lastLog.Status = "Full App";
                                 }
@@ -984,7 +982,7 @@ namespace JallaTia.Classes
                         famemode.Status = xmlChild.Attributes["Status"].Value == "True" ? "Full Sql" : "Error Sql";
                         famemode.BackupDate = DateTime.Parse(xmlChild.Attributes["DateTimeCteate"].Value);
 
-                        if (!bool.Parse(xmlChild.Attributes["IsBackupFromSql"].Value))
+                        if (!bool.Parse(xmlChild.Attributes["IsBackupFromSql"].Value) && bool.Parse(xmlChild.Attributes["Status"].Value))
                         {
                             famemode.Status = "Full App";
                         }
@@ -1032,7 +1030,7 @@ namespace JallaTia.Classes
                         famemode.Status = xmlChild.Attributes["Status"].Value == "True" ? "Full Sql" : "Error Sql";
                         famemode.BackupDate = DateTime.Parse(xmlChild.Attributes["DateTimeCteate"].Value);
 
-                        if (!bool.Parse(xmlChild.Attributes["IsBackupFromSql"].Value))
+                        if (!bool.Parse(xmlChild.Attributes["IsBackupFromSql"].Value) && bool.Parse(xmlChild.Attributes["Status"].Value))
                         {
                             famemode.Status = "Full App";
                         }

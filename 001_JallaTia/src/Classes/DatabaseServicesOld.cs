@@ -684,7 +684,7 @@ namespace JallaTia.Classes
                                     lastLog.BackupDate = DateTime.Parse(item.Attributes["DateTimeCteate"].Value);
                                     lastLog.HistoryID = int.Parse(item.Attributes["ID"].Value);
                                     lastLog.Status = (item.Attributes["Status"].Value == "True" ? "Full Sql" : "Error Sql");
-                                    if (!bool.Parse(item.Attributes["IsBackupFromSql"].Value))
+                                    if (!bool.Parse(item.Attributes["IsBackupFromSql"].Value) && bool.Parse(item.Attributes["Status"].Value))
                                     {
                                         lastLog.Status = "Full App";
                                     }
@@ -744,7 +744,7 @@ List<HistoryModel>();
                         tmpLog.HistoryID = int.Parse(item.Attributes["ID"].Value);
                         tmpLog.Status = (item.Attributes["Status"].Value == "True" ? "Full Sql" : "Error Sql");
                         tmpLog.BackupDate = DateTime.Parse(item.Attributes["DateTimeCteate"].Value);
-                        if (!bool.Parse(item.Attributes["IsBackupFromSql"].Value))
+                        if (!bool.Parse(item.Attributes["IsBackupFromSql"].Value) && bool.Parse(item.Attributes["Status"].Value))
                         {
                             tmpLog.Status = "Full App";
 
@@ -797,7 +797,7 @@ List<HistoryModel>();
                         tmpLog.HistoryID = int.Parse(item.Attributes["ID"].Value);
                         tmpLog.Status = (item.Attributes["Status"].Value == "True" ? "Full Sql" : "Error Sql");
                         tmpLog.BackupDate = DateTime.Parse(item.Attributes["DateTimeCteate"].Value);
-                        if (!bool.Parse(item.Attributes["IsBackupFromSql"].Value))
+                        if (!bool.Parse(item.Attributes["IsBackupFromSql"].Value) && bool.Parse(item.Attributes["Status"].Value))
                         {
                             tmpLog.Status = "Full App";
 

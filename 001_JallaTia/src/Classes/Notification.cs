@@ -20,12 +20,13 @@ namespace JallaTia.Classes
             {
                 //Email
                 EmailModel lastEmailConfig = new EmailClass().LoadConfig();
-                new EmailClass().SendWarning(
-                    lastEmailConfig.SenderAddress,
-                    lastEmailConfig.SenderAddress,
-                    emailSubject,
-                    message,
-                    lastEmailConfig.Password, callFromUI);
+                if (lastEmailConfig != null)
+                    new EmailClass().SendWarning(
+                        lastEmailConfig.SenderAddress,
+                        lastEmailConfig.SenderAddress,
+                        emailSubject,
+                        message,
+                        lastEmailConfig.Password, callFromUI);
 
                 //Sms
                 string phoneNumber = new SmsClass().GetPhoneNumber();

@@ -45,10 +45,13 @@ namespace JallaTia.Classes
                                     if (ConstantVariable.IsSaveEventInService) new ServiceLogEvents().WriteEvent("CheckSum --- Hash :" + hash);
 
                                     if (ConstantVariable.IsSaveEventInService) new ServiceLogEvents().WriteEvent("Send File To Server", "email: " + email, "ZipPath : " + myFile.ZipPath, "BackupName : " + myFile.BackupName);
-                                    myFile.SendToServer_Successfull = SendBackupToServer(email, myFile.ZipPath, myFile.BackupName, hash, remainSpaceOnCloud, isSendMessageToTelegram, callFromUI, IsSendSms, CustomMessage, Token);
+                                    myFile.SendToServer_Successfull = SendBackupToServer(email, myFile.ZipPath, myFile.BackupName, hash, ref remainSpaceOnCloud, isSendMessageToTelegram, callFromUI, IsSendSms, CustomMessage, Token);
 
-                                    if (jobInfo.SendDatabaseBackupModel.Count > 0)
+                                    var record = jobInfo.SendDatabaseBackupModel.Find(m => m.BackupName == myFile.BackupName);
+                                    if (record != null)
                                     {
+                                        record.SendToServer = true;
+                                        record.SendToServer_Successfull = myFile.SendToServer_Successfull;
                                     }
                                     else
                                     {
@@ -75,9 +78,10 @@ namespace JallaTia.Classes
                                         request.AddParameter("Email", email);
                                         var result = client.Execute(request);
 
-                                        if (result.StatusCode == System.Net.HttpStatusCode.OK)
+                                        if (result.StatusCode == System.Net.HttpStatusCode.OK && new ConnectToApi().GetRemainingSpaceUser(email) * 1024 * 1024 > fiz_Size)
                                         {
-                                            SendToServer(backups, email, isSendMessageToTelegram, jobInfo, callFromUI, IsSendSms, CustomMessage, Token);
+                                            var sent = backups.Take(backups.IndexOf(myFile)).ToList();
+                                            return SendToServer(backups.Skip(sent.Count).ToList(), email, isSendMessageToTelegram, jobInfo, callFromUI, IsSendSms, CustomMessage, Token) && sent.All(m => m.SendToServer_Successfull);
                                         }
                                         else
                                         {
@@ -110,9 +114,9 @@ namespace JallaTia.Classes
                                 request.AddParameter("Email", email);
                                 var result = client.Execute(request);
 
-                                if (result.StatusCode == System.Net.HttpStatusCode.OK)
+                                if (result.StatusCode == System.Net.HttpStatusCode.OK && new ConnectToApi().GetRemainingSpaceUser(email) > 0)
                                 {
-                                    SendToServer(backups, email, isSendMessageToTelegram, jobInfo, callFromUI, IsSendSms, CustomMessage, Token);
+                                    return SendToServer(backups, email, isSendMessageToTelegram, jobInfo, callFromUI, IsSendSms, CustomMessage, Token);
                                 }
                                 else
                                 {
@@ -149,7 +153,7 @@ namespace JallaTia.Classes
                 return false;
             }
         }
-        private bool SendBackupToServer(string email, string zipPath, string backupName, string hash, double remainSpaceOnCloud, bool isSendMessageToTelegram, bool callFromUI, bool IsSendSms, string CustomMessage = "", string Token = "")
+        private bool SendBackupToServer(string email, string zipPath, string backupName, string hash, ref double remainSpaceOnCloud, bool isSendMessageToTelegram, bool callFromUI, bool IsSendSms, string CustomMessage = "", string Token = "")
         {
             var response = new ConnectToApi().SendFileToServer(email, zipPath, backupName, IsSendSms, CustomMessage, Token);
 
@@ -205,7 +209,7 @@ namespace JallaTia.Classes
                                 new Notification().SendEmailAndSms("فایل پشتیبان ارسال نشد", "حجم فایل پشتیبان فشرده شده بیش از حد مجاز برای ارسال به ایمیل بود", true);
                                 if (isSendMessageToTelegram) new Notification().SendToTelegram("حجم فایل پشتیبان فشرده شده بیش از حد مجاز برای ارسال به ایمیل بود", callFromUI);
                                 myFile.SendToEmail_Successfull = false;
-                                if (jobInfo.SendDatabaseBackupModel.Count > 0)
+                                if (jobInfo.SendDatabaseBackupModel.Exists(m => m.BackupName == myFile.BackupName))
                                 {
                                     jobInfo.SendDatabaseBackupModel.Find(m => m.BackupName == myFile.BackupName).SendToEmail = true;
                                     jobInfo.SendDatabaseBackupModel.Find(m => m.BackupName == myFile.BackupName).SendToEmail_Successfull = false;
@@ -246,7 +250,7 @@ namespace JallaTia.Classes
 
 
                                     myFile.SendToEmail_Successfull = true;
-                                    if (jobInfo.SendDatabaseBackupModel.Count > 0)
+                                    if (jobInfo.SendDatabaseBackupModel.Exists(m => m.BackupName == myFile.BackupName))
                                     {
                                         jobInfo.SendDatabaseBackupModel.Find(m => m.BackupName == myFile.BackupName).SendToEmail = true;
                                         jobInfo.SendDatabaseBackupModel.Find(m => m.BackupName == myFile.BackupName).SendToEmail_Successfull = true;
@@ -291,10 +295,9 @@ namespace JallaTia.Classes
                     {
                         if (csSendFile.IsConnectToTelegram(config.PhoneNumber, Int32.Parse(config.ApiId), config.HashCode))
                         {
-                            csSendFile.lstPath.AddRange(zipPaths);
-
                             lock (TelegramLock)
                             {
+                                csSendFile.lstPath.AddRange(zipPaths);
                                 if (ConstantVariable.IsSaveEventInService) new ServiceLogEvents().WriteEvent("قبل از ارسال فایل به تلگرام");
                                 (new csSendFile()).SendFile(config.PhoneNumber, config.HashCode, Int32.Parse(config.ApiId), callFromUI);
                                 if (ConstantVariable.IsSaveEventInService) new ServiceLogEvents().WriteEvent("بعد از ارسال فایل به تلگرام");

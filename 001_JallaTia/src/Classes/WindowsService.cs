@@ -49,7 +49,7 @@ namespace JallaTia.Classes
                 {
                     service.Get();
                     var tokens = service["PathName"].ToString().Split('\\');
-                    drive = tokens[0].Substring(1, tokens[0].Length - 1);
+                    drive = tokens[0].Trim('"');
                 }
             }
             catch (Exception ex)
@@ -109,8 +109,8 @@ namespace JallaTia.Classes
         {
             try
             {
-                ServiceController gartevel = new ServiceController("GartevelBackup");
-                return gartevel.Status;
+                using (ServiceController gartevel = new ServiceController("GartevelBackup"))
+                    return gartevel.Status;
             }
             catch (Exception ex)
             {
@@ -145,7 +145,7 @@ namespace JallaTia.Classes
                             sw.WriteLine(@"cd " + GetServiceFolder(true));
                             sw.WriteLine("BackupService.exe start");
 
-                            ctl.WaitForStatus(ServiceControllerStatus.Running);
+                            ctl.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMinutes(1));
                             
                             p.StandardInput.Close();
                         }
@@ -193,7 +193,8 @@ namespace JallaTia.Classes
 
                             try
                             {
-                                while (gartevel.Status != ServiceControllerStatus.Stopped)
+                                // until the uninstalled service is gone: then reading its status throws and the catch installs it again
+                                while (gartevel.Status != 0)
                                 {
                                     Thread.Sleep(1000);
                                     gartevel.Refresh();
@@ -264,7 +265,8 @@ namespace JallaTia.Classes
                             sw.WriteLine("BackupService.exe uninstall");
                             try
                             {
-                                while (gartevel.Status != ServiceControllerStatus.Stopped)
+                                // until the uninstalled service is gone: then reading its status throws and the catch installs it again
+                                while (gartevel.Status != 0)
                                 {
                                     Thread.Sleep(1000);
                                     gartevel.Refresh();
@@ -283,7 +285,7 @@ namespace JallaTia.Classes
                                     if (gartevel2 != null)
                                     {
                                         sw.WriteLine("BackupService.exe start");
-                                        gartevel2.WaitForStatus(ServiceControllerStatus.StartPending);
+                                        gartevel2.WaitForStatus(ServiceControllerStatus.Running);
                                         gartevel2.Refresh();
 
                                         while (gartevel2.Status != ServiceControllerStatus.Running)

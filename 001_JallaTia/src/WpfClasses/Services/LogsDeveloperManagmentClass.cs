@@ -46,7 +46,7 @@ namespace JallaTia.WpfClasses.Services
             if (!IsActiveCreateLogMethod)
             {
                 IsActiveCreateLogMethod = true;
-                foreach (var item in lstLog)
+                foreach (var item in lstLog.ToList())
                 {
                     string EntryMethodArguments = "";
                     try
@@ -72,10 +72,10 @@ namespace JallaTia.WpfClasses.Services
                               "1 - " + "Address:" + item.pathClass
                               + "      Method Name:" + item.caller+ 
                               "      LineNumber:" + item.lineNumber
-                              +"     Message: _-_("+ LogMessage
+                              +"     Message: _-_("+ item.logMessage
                               + ")-_-" + "    All Arguments:("
                               + EntryMethodArguments+ ")"
-                              + "   " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss"));//ارسال کل ارگومنت های ورودی                                 
+                              + "   " + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));//ارسال کل ارگومنت های ورودی                                 
                                 }
                             }
                             else
@@ -92,7 +92,7 @@ namespace JallaTia.WpfClasses.Services
                                     + "       LineNumber:" + item.lineNumber
                                     + "    Message: _-_(" + item.logMessage
                                     + ")-_-" + "    All Arguments:(" + EntryMethodArguments + ")"
-                                    + "   " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss"));//ارسال کل ارگومنت های ورودی
+                                    + "   " + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));//ارسال کل ارگومنت های ورودی
 
                                 }
 
@@ -149,6 +149,8 @@ namespace JallaTia.WpfClasses.Services
                     {
                         int start = item.IndexOf("_-_(") + 4;
                         int end = item.IndexOf(")-_-");
+                        if (end < start)
+                            continue;
                         int length = end - start;
                         string contents = item.ToString().Substring(start, length);
                         if (!string.IsNullOrEmpty(contents))
@@ -167,6 +169,8 @@ namespace JallaTia.WpfClasses.Services
                     {
                         int start = item.IndexOf("_-_(") + 4;
                         int end = item.IndexOf(")-_-");
+                        if (end < start)
+                            continue;
                         int length = end - start;
                         string contents = item.ToString().Substring(start, length);
                         if (!string.IsNullOrEmpty(contents))
