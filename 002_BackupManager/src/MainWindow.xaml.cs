@@ -782,7 +782,7 @@ namespace BackupManager
                     return;
                 }
 
-                RestClient rc = new RestClient("http://sms.vendor.example:4000/api/sms/info");
+                RestClient rc = new RestClient("https://sms.vendor.example:4000/api/sms/info");
 
                 var r = new RestRequest(Method.POST);
 
@@ -812,7 +812,7 @@ namespace BackupManager
                 String customerName = "";
                 String SmsLineNumber = "";
                 string smsToken = new DatabaseServices().LoadToken(0);
-                RestClient rc1 = new RestClient("http://sms.vendor.example:4000/api/jwt-decod");
+                RestClient rc1 = new RestClient("https://sms.vendor.example:4000/api/jwt-decod");
                 var r1 = new RestRequest(Method.GET);
                 r1.AddParameter("token", smsToken);
                 IRestResponse response1 = rc1.Execute(r1);

@@ -15,6 +15,7 @@ namespace JallaTia.WpfClasses.GartevelMessageBox
         public static MessageBoxResult Show(UserControl Option, bool UserAccess)
         {
             winGartevelMessageBox GartevelMessageBox = new winGartevelMessageBox(Option, UserAccess);
+            rs = MessageBoxResult.None;
             GartevelMessageBox.ShowDialog();
             return rs;
         }
@@ -26,6 +27,7 @@ namespace JallaTia.WpfClasses.GartevelMessageBox
             Application.Current.Dispatcher.Invoke((Action)(() =>
             {
                 winGartevelMessageBox GartevelMessageBox = new winGartevelMessageBox(messageBoxText, caption, button);
+                rs = MessageBoxResult.None;
                 GartevelMessageBox.ShowDialog();
             }));
             return rs;
@@ -45,6 +47,7 @@ namespace JallaTia.WpfClasses.GartevelMessageBox
         public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)
         {
             winGartevelMessageBox GartevelMessageBox = new winGartevelMessageBox(messageBoxText, caption, button, icon);
+            rs = MessageBoxResult.None;
             GartevelMessageBox.ShowDialog();
             return rs;
         }

@@ -18,9 +18,11 @@ namespace JallaTia.WpfClasses.GartevelMessageBox
         public winGartevelMessageBox(UserControl Option, Boolean b)//for Options
         {
             InitializeComponent();
-            this.OptionContainerControl.Content = Option.Content;
+            var optionContent = Option.Content;
+            Option.Content = null;
+            this.OptionContainerControl.Content = optionContent;
             if (!b)
-                (this.OptionContainerControl.Content as System.Windows.Controls.UserControl).IsEnabled = false; 
+                (this.OptionContainerControl.Content as UIElement).IsEnabled = false; 
             
             string[] sa = Option.Tag.ToString().Split(new char[] { '_' });
             this.txtOptionMessage.Text = sa[1];

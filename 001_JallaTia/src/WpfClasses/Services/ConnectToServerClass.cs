@@ -16,17 +16,19 @@ namespace JallaTia.WpfClasses.Services
                 builder.UserID = UserName ?? string.Empty;
                 builder.Password = Password ?? string.Empty;
                 string connection_string = builder.ConnectionString;
-                SqlConnection conn = new SqlConnection(connection_string);
-                conn.Open();
-                SqlCommand sqlCmd = new SqlCommand("select * from sysdatabases" , conn);
-                SqlDataReader sqlDR = sqlCmd.ExecuteReader();
-                sqlDR.Close();
-                if (sqlDR != null)
+                using (SqlConnection conn = new SqlConnection(connection_string))
+                using (SqlCommand sqlCmd = new SqlCommand("select * from sysdatabases" , conn))
                 {
-                    return true;
+                    conn.Open();
+                    SqlDataReader sqlDR = sqlCmd.ExecuteReader();
+                    sqlDR.Close();
+                    if (sqlDR != null)
+                    {
+                        return true;
+                    }
+                    else
+                        return false;
                 }
-                else
-                    return false;
                 #endregion
             }
             catch (System.Exception exep)

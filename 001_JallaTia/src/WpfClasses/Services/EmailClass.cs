@@ -10,6 +10,8 @@ using JallaTia.Properties;
 using JallaTia.Classes;
 using JallaTia.WpfClasses.Models;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace JallaTia.WpfClasses.Services
 {
@@ -151,6 +153,7 @@ namespace JallaTia.WpfClasses.Services
         {
             try
             {
+                password = Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(password), null, DataProtectionScope.LocalMachine));
                 using (BackupManagerContext context = new BackupManagerContext())
                 {
                     var res = context.Email.FirstOrDefault(m => m.EmailId == 1);
@@ -188,7 +191,17 @@ namespace JallaTia.WpfClasses.Services
                 using (BackupManagerContext context = new BackupManagerContext())
                 {
                     var res = context.Email.FirstOrDefault(m => m.EmailId == 1);
-                    
+                    if (res != null)
+                    {
+                        try
+                        {
+                            res.Password = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(res.Password), null, DataProtectionScope.LocalMachine));
+                        }
+                        catch
+                        {
+                            // a password saved before passwords were protected stays as it was stored
+                        }
+                    }
                     return res;
                 }
             }

@@ -18,20 +18,24 @@ namespace JallaTia.WpfClasses.Services
                 builder.DataSource = ServerName ?? "";
                 builder.UserID = UserName ?? "";
                 builder.Password = Password ?? "";
-                var con = new SqlConnection(builder.ConnectionString);
-                con.Open();
-                var xcmd = new SqlCommand("select * from sysdatabases", con);
-                var xreader = xcmd.ExecuteReader();
-                while (xreader.Read())
+                using (var con = new SqlConnection(builder.ConnectionString))
                 {
-                    lstAll.Add(new DatabaseModel
+                    con.Open();
+                    using (var xcmd = new SqlCommand("select * from sysdatabases", con))
+                    using (var xreader = xcmd.ExecuteReader())
                     {
-                        TitleDatabase = xreader[0].ToString(),
-                        SelectedDatabase = SeletctOrUnselectAllInstance
-                    });
+                        while (xreader.Read())
+                        {
+                            lstAll.Add(new DatabaseModel
+                            {
+                                TitleDatabase = xreader[0].ToString(),
+                                SelectedDatabase = SeletctOrUnselectAllInstance
+                            });
+                        }
+                        xreader.Close();
+                        return lstAll;
+                    }
                 }
-                xreader.Close();
-                return lstAll;
             }
             catch (Exception ex)
             {

@@ -51,6 +51,7 @@ namespace JallaTia.WpfClasses.UserControls
                 LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args());
                 if (new NetworkClass().IsConnectNetwork() == false)
                 {
+                    chkSendToserver.IsChecked = false;
                     csGartevelMessageBox.Show(" .دستگاه شما به اینترنت متصل نیست، لطفا تنظیمات اینترنت را بررسی کنید "); return;
                 }
                 else
@@ -160,6 +161,7 @@ namespace JallaTia.WpfClasses.UserControls
                 LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args());
                 if (new NetworkClass().IsConnectNetwork() == false)
                 {
+                    chkSendToEmail.IsChecked = false;
                     csGartevelMessageBox.Show(" دستگاه شما به اینترنت متصل نیست، لطفا تنظیمات اینترنت را بررسی کنید "); return;
                 }
                 else

@@ -141,9 +141,9 @@ namespace JallaTia.WpfClasses.UserControls
                         string Origanaltext = ((TextBox)sender).Text;
                         int OriginalNumber = int.Parse(Origanaltext);
                         txbHour.Text = "";
-                        if (resul.Item2 + OriginalNumber <= 12)
+                        if (resul.Item2 <= 12)
                         {
-                            e.Handled = true;
+                            e.Handled = false;
                         }
                     }
                 }
@@ -167,9 +167,9 @@ namespace JallaTia.WpfClasses.UserControls
                         string Origanaltext = ((TextBox)sender).Text;
                         int OriginalNumber = int.Parse(Origanaltext);
                         txbMin.Text = "";
-                        if (resul.Item2 + OriginalNumber <= 59)
+                        if (resul.Item2 <= 59)
                         {
-                            e.Handled = true;
+                            e.Handled = false;
                         }
                     }
                 }

@@ -24,7 +24,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_Backup
         public static BackupUserHeaderViewModel LoadHeader()
         {
             #region GetHeaderFromBackupServer
-            var headerClient = new RestClient("http://backup.example/");
+            var headerClient = new RestClient("https://backup.example/");
             var headerRequest = new RestRequest("Api/Reports4", Method.GET);
             headerRequest.AddParameter("email", ConstantVariable.Email);
             headerRequest.AddParameter("IsUser", true);
@@ -39,11 +39,11 @@ namespace JallaTia.WpfClasses.UserControls.fld_Backup
             int i = 1;
             #region GetBackupDataFromBackupServer
 
-            var client = new RestClient("http://backup.example/");
+            var client = new RestClient("https://backup.example/");
             var request = new RestRequest("Api/Reports4", Method.GET);
             request.AddParameter("email", ConstantVariable.Email);
             IRestResponse res = client.Execute(request);
-            List<BackupViewModel> BackupList = JsonConvert.DeserializeObject<List<BackupViewModel>>(res.Content);
+            List<BackupViewModel> BackupList = JsonConvert.DeserializeObject<List<BackupViewModel>>(res.Content) ?? new List<BackupViewModel>();
             foreach (var item in BackupList)
             {
                 item.Row = i++;
@@ -74,7 +74,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_Backup
                 var BackupRow = grdBackupList.SelectedItem as BackupViewModel;
                 if (BackupRow != null)
                 {
-                    var client = new RestClient("http://backup.example/");
+                    var client = new RestClient("https://backup.example/");
                     var request = new RestRequest("Api/Reports4", Method.DELETE);
                     request.AddParameter("email", ConstantVariable.Email);
                     request.AddParameter("BackupName", BackupRow.FileName);
@@ -118,7 +118,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_Backup
                 {
                     foreach (var BackupRow in ListOfBackups)
                     {
-                        var client = new RestClient("http://backup.example/");
+                        var client = new RestClient("https://backup.example/");
                         var request = new RestRequest("Api/Reports4", Method.DELETE);
                         request.AddParameter("email", ConstantVariable.Email);
                         request.AddParameter("BackupName", BackupRow.FileName);

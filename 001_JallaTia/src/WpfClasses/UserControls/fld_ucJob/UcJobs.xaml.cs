@@ -603,7 +603,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                         var sendToServerIsSuccessful = false;
                         var sendToEmailIsSuccessful = false;
                         var sendToTelegramIsSuccessful = false;
-                        var listAddress = lsbAddress.Items.Cast<object>().Select(item => item as DestinationModel).ToList();
+                        var listAddress = this.Dispatcher.Invoke(() => lsbAddress.Items.Cast<object>().Select(item => item as DestinationModel).ToList());
                         new DatabaseServices().SaveLog(true, null, null, DateTime.Now, true, new List<SizeFileModel>(), selectedDatabases.Select(y => y.TitleDatabase).ToList(), taskTitle, listAddress);
                         new DatabaseServices().EditTask(isBackupFromGartevel == false, TaskID, taskTitle, NameServer, UserName, Password, selectedDatabases, listAddress, string.Empty, new DestinationModel(), false, false, false, chkSchedule.GetValueOrDefault(), TimeControl.GetTime(), isSendSms);
                         var backups = new BackupAndCompressSql().Create(TaskID, new PersianDate().ChangeToPersianDate(DateTime.Now), setting.SendReportToTelegram, jobInfo, true);
@@ -974,7 +974,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
             var destinationGartevel6Path = new DestinationModel
             {
                 SelectedPath = txbDestinationGartevel6.Text.Trim(),
-                ServerName = txbServerName.Text.Trim(),
+                ServerName = txbServer.Text.Trim(),
                 UserName = txbUserName.Text.Trim(),
                 Password = txbPassword.Text.Trim()
             };
