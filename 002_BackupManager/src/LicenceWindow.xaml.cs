@@ -23,7 +23,7 @@ namespace BackupManager
 
         private void btnAccept_Click(object sender, RoutedEventArgs e)
         {
-            File.WriteAllText($"{Environment.CurrentDirectory}\\Licence.txt", Terms);
+            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Licence.txt"), Terms);
             DialogResult = true;
         }
 

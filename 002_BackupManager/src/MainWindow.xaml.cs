@@ -45,7 +45,7 @@ namespace BackupManager
             InitializeComponent();
             JallaTia.WpfClasses.Services.TimerServiceClass.CheckTimer();
 
-            if (!File.Exists($"{Environment.CurrentDirectory}\\Licence.txt"))
+            if (!File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Licence.txt")))
             {
                 LicenceWindow licenceWindow = new LicenceWindow();
 
@@ -90,7 +90,7 @@ namespace BackupManager
 
                 loadListBoxJob();
                 this.ShowInTaskbar = true;
-                string absoluteImagePath = Environment.CurrentDirectory + "\\ICSMALL.ico";
+                string absoluteImagePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ICSMALL.ico");
 
                 nIcon.Icon = new System.Drawing.Icon(absoluteImagePath);
                 nIcon.Visible = true;
@@ -234,7 +234,18 @@ namespace BackupManager
                             List<DatabaseModel> dbs = Classes.ManageTasks.GetDatabaseList(uci.lstAllInstance.Items);
                             List<DestinationModel> adds = Classes.ManageTasks.GetAddressList(uci.lsbAddress.Items);
 
-                            Classes.ManageTasks.GuardAgainstNotCompletedRequiredFields(uci.txbPathGartevel6.Text, uci.NameServer, uci.txbDestinationGartevel6.Text, dbs, adds);
+                            try
+                            {
+                                Classes.ManageTasks.GuardAgainstNotCompletedRequiredFields(uci.txbPathGartevel6.Text, uci.NameServer, uci.txbDestinationGartevel6.Text, dbs, adds);
+                            }
+                            catch (InvalidOperationException)
+                            {
+                                // the selection goes back to the task that the panel still shows
+                                IsDelete = true;
+                                lsdJob.SelectedItem = selectedJob;
+                                IsDelete = false;
+                                throw;
+                            }
 
                             Classes.ManageTasks.EditPreviousTask(uci, selectedJob, dbs, adds);
                             try
@@ -363,6 +374,8 @@ namespace BackupManager
                             }
                             else
                             {
+                                lsdJob.Items.Insert(selectedIndex, selectedTaskModel);
+                                IsDelete = false;
                                 csGartevelMessageBox.Show($" .حذف با شکست مواجه شد  ");
                             }
                         }
@@ -842,6 +855,7 @@ namespace BackupManager
             catch (Exception ex)
             {
                 ClassExceptions.exception(ex);
+                csGartevelMessageBox.Show(ex.Message);
             }
         }
     }

@@ -201,10 +201,12 @@ namespace JallaTia.Classes
                 BackupContent.Headers.ContentType = new MediaTypeHeaderValue(zipModel.Backup.MimeType);
 
                 multipartContent.Add(BackupContent, "zip", zipModel.Backup.FileName);
-                var response =
-                    await new HttpClient().PostAsync(
-                        ConstantVariable.UrlWeb + "/api/BackupUpload", multipartContent);
-                return response.Content.ReadAsStringAsync().Result;
+                using (multipartContent)
+                using (var httpClient = new HttpClient())
+                using (var response =
+                    await httpClient.PostAsync(
+                        ConstantVariable.UrlWeb + "/api/BackupUpload", multipartContent))
+                    return response.Content.ReadAsStringAsync().Result;
             }
 
             return null;

@@ -304,7 +304,7 @@ namespace JallaTia.Classes
                 var getSigTask = Database.Current.GetCollection<TaskModel>("Task")
                                                .Find(filter)
                                                .FirstOrDefault();
-                if (getSigTask.ScheduleTime != null)
+                if (getSigTask?.ScheduleTime != null)
                 {
                     getSigTask.ScheduleTime = TimeZoneInfo.ConvertTimeFromUtc(getSigTask.ScheduleTime.Value, TimeZoneInfo.Local);
                 }

@@ -410,7 +410,7 @@ namespace BackupService.Classes
         {
             try
             {
-                System.Diagnostics.Process.Start("Shutdown", "-s -t 100000");
+                System.Diagnostics.Process.Start("Shutdown", "-s -t 100");
             }
             catch (Exception ex)
             {
@@ -422,13 +422,15 @@ namespace BackupService.Classes
         {
             try
             {
-                Ping myPing = new Ping();
-                String host = "google.com";
-                byte[] buffer = new byte[32];
-                int timeout = 1000;
-                PingOptions pingOptions = new PingOptions();
-                PingReply reply = myPing.Send(host, timeout, buffer, pingOptions);
-                return (reply.Status == IPStatus.Success);
+                using (Ping myPing = new Ping())
+                {
+                    String host = "google.com";
+                    byte[] buffer = new byte[32];
+                    int timeout = 1000;
+                    PingOptions pingOptions = new PingOptions();
+                    PingReply reply = myPing.Send(host, timeout, buffer, pingOptions);
+                    return (reply.Status == IPStatus.Success);
+                }
             }
             catch
             {

@@ -50,9 +50,9 @@ namespace BackupService.Classes
 
                 var dbBackups2 = ServiceData.GetTasks();
 
+                ServiceScheduler?.Clear();
                 if (dbBackups2.Count > 0)
                 {
-                    ServiceScheduler.Clear();
 
                     ServiceLog.WriteErrorLog("101027 ");
                     TaskSchedule schedule = new TaskSchedule(dbBackups2);

@@ -51,15 +51,16 @@ namespace BackupService.ServiceClasses
                         ServiceLog.WriteErrorLog("101004 " + ex.Message);
                         JallaTia.WpfClasses.Services.ClassExceptions.exception(ex, "");
                     }
-
-                    ServiceWatcher.ServiceScheduler = _serviceScheduler;
-
-                    ServiceLog.WriteErrorLog("101008 ");
-
-                    _watcher = ServiceWatcher.Watch();
-
-                    ServiceLog.WriteErrorLog("101009 ");
                 }
+
+                // the watcher runs with or without tasks, so tasks added later are scheduled
+                ServiceWatcher.ServiceScheduler = _serviceScheduler;
+
+                ServiceLog.WriteErrorLog("101008 ");
+
+                _watcher = ServiceWatcher.Watch();
+
+                ServiceLog.WriteErrorLog("101009 ");
             }
             catch (Exception ex)
             {
@@ -76,6 +77,9 @@ namespace BackupService.ServiceClasses
         {
             try
             {
+                _pauseTimer.Stop();
+                // the watcher may have made the scheduler after the start
+                _serviceScheduler = ServiceWatcher.ServiceScheduler ?? _serviceScheduler;
                 if (_serviceScheduler != null)
                 {
                     IList<IJobExecutionContext> jobs = _serviceScheduler.GetCurrentlyExecutingJobs();
@@ -89,6 +93,7 @@ namespace BackupService.ServiceClasses
                         }
                     }
                     _serviceScheduler.Clear();
+                    _serviceScheduler.Shutdown();
                 }
 
                 _watcher?.Dispose();

@@ -59,10 +59,12 @@ namespace JallaTia.WpfClasses.Services
 
             try
             {
-                TextWriter textWriter = new StreamWriter(_fileName);
-                XmlSerializer XML = new XmlSerializer(node);
-                XML.Serialize(textWriter, value);
-                textWriter.Close();
+                using (TextWriter textWriter = new StreamWriter(_fileName))
+                {
+                    XmlSerializer XML = new XmlSerializer(node);
+                    XML.Serialize(textWriter, value);
+                    textWriter.Close();
+                }
                 return true;
             }
             catch
@@ -136,15 +138,12 @@ namespace JallaTia.WpfClasses.Services
                             theExceptions.Add(ob);
 
                         }
-
-
-                        theExceptions.Add(Ex);
-
-                        result = SerializeToXml(theExceptions, theExceptions.GetType());
-
-
-
                     }
+
+                    // an unreadable file starts a new list, so this exception is still logged
+                    theExceptions.Add(Ex);
+
+                    result = SerializeToXml(theExceptions, theExceptions.GetType());
 
                 }
                 catch (Exception ee)

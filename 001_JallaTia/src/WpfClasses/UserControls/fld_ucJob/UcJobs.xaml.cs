@@ -498,10 +498,13 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                         jobInfo.BackupName = backupName;
                         var zipPath = new BackupAndCompressGartevel6().BackupAndCompressFiles(sourceGartevel6Path, destinationGartevel6Path, backupName, setting.SendReportToTelegram, true, jobInfo);
                         if (string.IsNullOrEmpty(zipPath))
+                        {
                             this.Dispatcher.Invoke(() =>
                             {
                                 csGartevelMessageBox.Show("عملیات پشتیبان گیری با شکست مواجه شد ", "", MessageBoxButton.OK);
                             });
+                            return;
+                        }
 
                         if (new WindowsService().GetServiceStatus() == System.ServiceProcess.ServiceControllerStatus.Running)
                             ConstantVariable.ServiceRestart = true;
