@@ -59,6 +59,33 @@ namespace BackupManager.Tests
             }
         }
 
+        private class StoppingHost : Topshelf.HostControl
+        {
+            public void RequestAdditionalTime(TimeSpan timeRemaining) { }
+            public void Stop() { }
+            public void Restart() { }
+        }
+
+        [Fact]
+        public void StoppingTheServiceShutsDownTheSchedulerThatTheWatcherMade()
+        {
+            IScheduler scheduler = new TaskSchedule(new List<BackupTask>
+            {
+                new BackupTask { TaskID = 1, TaskTitle = "AddedLater", ScheduleTime = new DateTime(2026, 1, 1, 4, 0, 0) }
+            }).Run();
+            ServiceWatcher.ServiceScheduler = scheduler;
+            try
+            {
+                Assert.True(new global::BackupService.ServiceClasses.BackupService().Stop(new StoppingHost()));
+                Assert.True(scheduler.IsShutdown);
+            }
+            finally
+            {
+                ServiceWatcher.ServiceScheduler = null;
+                if (!scheduler.IsShutdown) scheduler.Shutdown();
+            }
+        }
+
         [Fact]
         public void ServiceHostStartsInConsoleMode()
         {
