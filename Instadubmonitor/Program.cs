@@ -14,17 +14,17 @@ namespace Instadub_monitor
             if (db == "")
             {
                 Console.WriteLine("Would you like to yes a custom database?  Enter y|n");
-                string yes = Console.ReadLine();
-                if (yes.ToLower() == "y")
+                string answer = Console.ReadLine();
+                if (answer.ToLower() == "y")
                 {
                     Console.WriteLine("Please enter your custom database name");
                     db = Console.ReadLine();
                 }
                 else
                 {
-                    if (yes.ToLower() != "n")
+                    if (answer.ToLower() != "n")
                     {
-                        Console.WriteLine("Bad input: " + yes);
+                        Console.WriteLine("Bad input: " + answer);
                         Main(args); return;
                     }
                 }
@@ -71,7 +71,7 @@ namespace Instadub_monitor
                         Console.WriteLine("PID check: " + pid);
                         int ipid = int.Parse(pid);
                         try {
-                            Process p = Process.GetProcessById(ipid);
+                            Process.GetProcessById(ipid);
                         }
                         catch
                         {
