@@ -121,7 +121,7 @@ namespace JallaTia.Classes
                 TelegramConfig lastmodel = tdc.LoadConfig();
                 if (lastmodel != null)
                 {
-                    csSendFile.lstMassage.Add(new PersianDate().ChangeToPersianDate(DateTime.Now) + "  " + message);
+                    csSendFile.lstMessage.Add(new PersianDate().ChangeToPersianDate(DateTime.Now) + "  " + message);
                     lock (LockNotify)
                     {
                         new csSendMessage().sendTextMessage(lastmodel.PhoneNumber);

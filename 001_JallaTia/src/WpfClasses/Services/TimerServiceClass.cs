@@ -47,7 +47,7 @@ namespace JallaTia.WpfClasses.Services
                         var telegramConfig = new TelegramDbConfig().LoadConfig();
                         if (telegramConfig != null)
                         {
-                            telegram.csSendFile.lstMassage.Add(new PersianDate().ChangeToPersianDate(DateTime.Now) + "  به علت استفاده نرم افزار در رایانه ای دیگر عملیات متوقف شد.");
+                            telegram.csSendFile.lstMessage.Add(new PersianDate().ChangeToPersianDate(DateTime.Now) + "  به علت استفاده نرم افزار در رایانه ای دیگر عملیات متوقف شد.");
                             new telegram.csSendMessage().sendTextMessage(telegramConfig.PhoneNumber);
                         }
                     }

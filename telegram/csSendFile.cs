@@ -23,7 +23,7 @@ namespace telegram
         private DateTime LastSend;
         public static List<string> lstPath = new List<string>();
         public static bool IsActiveSendMessage = false;
-        public static List<string> lstMassage = new List<string>();
+        public static List<string> lstMessage = new List<string>();
         
 
         public async void SendFile(string phone, string apiHash, int apiId, bool callFromUI)
@@ -43,7 +43,7 @@ namespace telegram
             var next = LastSend.Add(gap);
             if (DateTime.Now < next)
             {
-                await Task.Delay(20000);
+                await Task.Delay(gap);
             }
             LastSend = DateTime.Now;
 

@@ -43,11 +43,11 @@ namespace telegram
                 string apiId;
                 ReadApiAndHash(out hashCode, out apiId);
                 error = "";
-                if (csSendFile.lstMassage.Any())
+                if (csSendFile.lstMessage.Any())
                 {
-                    var massage = csSendFile.lstMassage.FirstOrDefault();
+                    var message = csSendFile.lstMessage.FirstOrDefault();
 
-                    sendText(_number, massage, hashCode, int.Parse(apiId));
+                    sendText(_number, message, hashCode, int.Parse(apiId));
 
                 }
                 return error;
@@ -102,7 +102,7 @@ namespace telegram
                         csSendFile.IsActiveSendMessage = false;
                         return;
                     }
-                    csSendFile.lstMassage.Remove(_message);
+                    csSendFile.lstMessage.Remove(_message);
                     csSendFile.IsActiveSendMessage = false;
                     sendTextMessage(_number);
                 }
@@ -168,7 +168,7 @@ namespace telegram
 
                 var code = popupCode.txt1.Text;
 
-                var user = await client.MakeAuthAsync(_NumberToAuthenticate, hash, code);
+                await client.MakeAuthAsync(_NumberToAuthenticate, hash, code);
 
                 WriteApiAndHash(_apiHash, _apiId.ToString(), _NumberToAuthenticate);
 

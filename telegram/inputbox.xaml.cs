@@ -29,7 +29,7 @@ namespace telegram
 
             try
             {
-                int number = int.Parse(e.Text);
+                int.Parse(e.Text);
             }
             catch
             {
@@ -42,7 +42,7 @@ namespace telegram
 
             try
             {
-                if ((e.Key == Key.Return))
+                if (e.Key == Key.Return)
                 {
                     this.Close();
                 }

@@ -58,7 +58,7 @@ namespace telegram
                                 var lines = System.IO.File.ReadAllLines(path);
                                 using (System.IO.StreamWriter sw = System.IO.File.AppendText(path))
                                 {
-                                    string number = ((lines.Count()) + 1).ToString();
+                                    string number = (lines.Count() + 1).ToString();
                                     sw.WriteLine(number + " - Address:" + log.pathClass + "      Method Name:" + log.caller + "       LineNumber:" + log.lineNumber + "    Message: _-_(" + log.logMessage + ")-_-    All Arguments:(" + res + ")   " + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
                                 }
                             }
