@@ -48,14 +48,14 @@ namespace BackupService.Classes
                     new ServiceLogEvents().WriteEvent("Enter to WatcherCreated " + DateTime.Now);
                 }
 
-                var dbBackups2 = ServiceData.GetTasks();
+                var dbBackups = ServiceData.GetTasks();
 
                 ServiceScheduler?.Clear();
-                if (dbBackups2.Count > 0)
+                if (dbBackups.Count > 0)
                 {
 
                     ServiceLog.WriteErrorLog("101027 ");
-                    TaskSchedule schedule = new TaskSchedule(dbBackups2);
+                    TaskSchedule schedule = new TaskSchedule(dbBackups);
 
                     ServiceLog.WriteErrorLog("101028 ");
 
