@@ -3,7 +3,7 @@ namespace BackupManager.Classes
     /// <summary>
     /// The SMS vendor's credit inquiry: the request.
     /// </summary>
-    public class token2
+    public class SmsToken
     {
         public string token { get; set; }
     }

@@ -787,11 +787,11 @@ namespace BackupManager
         {
             try
             {
-                token2 smsToken = new BackupManager.Classes.token2();
+                SmsToken smsToken = new SmsToken();
                 smsToken.token = new DatabaseServices().LoadToken(0);
                 if (smsToken.token == null)
                 {
-                    Forms.MessageBox.Show(string.Format("توکن در قالب پیام اصلی در تنظیمات پیامک ذخیره نشده است"));
+                    Forms.MessageBox.Show("توکن در قالب پیام اصلی در تنظیمات پیامک ذخیره نشده است");
                     return;
                 }
 
@@ -803,7 +803,7 @@ namespace BackupManager
 
                 IRestResponse response = rc.Execute(r);
 
-                smsTokenResult result = JsonConvert.DeserializeObject<BackupManager.Classes.smsTokenResult>(response.Content);
+                smsTokenResult result = JsonConvert.DeserializeObject<smsTokenResult>(response.Content);
 
                 Forms.MessageBox.Show($"اعتبار حساب پیامک شما {result?.credit.ToString("#,##")} ریال می باشد", "استعلام اعتبار",  Forms.MessageBoxButtons.OK, Forms.MessageBoxIcon.Information);
 
@@ -829,7 +829,7 @@ namespace BackupManager
                 var r1 = new RestRequest(Method.GET);
                 r1.AddParameter("token", smsToken);
                 IRestResponse response1 = rc1.Execute(r1);
-                ResultJWTDecod resultSmsTemplate = JsonConvert.DeserializeObject<BackupManager.Classes.ResultJWTDecod>(response1.Content);
+                ResultJWTDecod resultSmsTemplate = JsonConvert.DeserializeObject<ResultJWTDecod>(response1.Content);
                 if (smsToken != null && smsToken.Length > 50)
                 {
                     LineId = resultSmsTemplate.lineId;
@@ -841,7 +841,7 @@ namespace BackupManager
 
                 if (LineId == "")
                 {
-                    Forms.MessageBox.Show(string.Format("متن پیام در قالب پیام اصلی در تنظیمات پیامک ذخیره نشده است"));
+                    Forms.MessageBox.Show("متن پیام در قالب پیام اصلی در تنظیمات پیامک ذخیره نشده است");
                     return;
                 }
 
