@@ -344,9 +344,9 @@ namespace JallaTia.Classes
 
         private string CreateBackupName(string databaseName, string backupDateTime)
         {
-            var backupName = System.Guid.NewGuid().GetHashCode().ToString().Substring(2, 3);
+            var randomNumber = System.Guid.NewGuid().GetHashCode().ToString().Substring(2, 3);
             return new StringBuilder("Sql_").Append(databaseName).Append("_").Append(backupDateTime).Append("_")
-                .Append(backupName).Append(".bak").ToString();
+                .Append(randomNumber).Append(".bak").ToString();
         }
 
 

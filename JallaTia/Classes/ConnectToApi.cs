@@ -26,7 +26,7 @@ namespace JallaTia.Classes
                 var request = new RestRequest("api/User", Method.GET);
                 request.AddParameter("email", email);
 
-                IRestResponse response = (RestResponse)client.Execute(request);
+                IRestResponse response = client.Execute(request);
 
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
@@ -101,7 +101,7 @@ namespace JallaTia.Classes
                 request.AddParameter("isFlash", "false");
                 request.AddParameter("min1", "0");
 
-                var response = (RestResponse)client.Execute(request);
+                var response = client.Execute(request);
                 var content = response.Content;
                 return content;
             }
@@ -145,7 +145,7 @@ namespace JallaTia.Classes
                 request.AddQueryParameter("CustomMessage", CustomMessage);
                 request.AddQueryParameter("Token", Token);
                 client.Timeout = 1800000;
-                var response = (RestResponse) client.Execute(request);
+                var response = client.Execute(request);
 
                 if (ConstantVariable.IsSaveEventInService)
                 {
@@ -184,7 +184,7 @@ namespace JallaTia.Classes
             var client = new RestClient(ConstantVariable.UrlWeb);
             var request = new RestRequest("api/ServerTime");
             request.Method = Method.GET;
-            return (IRestResponse)(RestResponse)client.Execute(request);
+            return client.Execute(request);
         }
 
        
@@ -207,7 +207,7 @@ namespace JallaTia.Classes
             request.Method = Method.GET;
 
             request.AddParameter("email", email);
-            var response = (IRestResponse)(RestResponse)client.Execute(request);
+            var response = client.Execute(request);
 
             if (response.StatusCode == HttpStatusCode.OK)
             {

@@ -136,7 +136,7 @@ namespace JallaTia.Classes
 
                         return true;
                     }
-
+                    else
                     {
                         var message = "عدم ارسال فایل پشتیبان به دلیل نبود حجم کافی در سرور";
                         new Notification().SendEmailAndSms("هشدار", message, callFromUI);
@@ -146,7 +146,7 @@ namespace JallaTia.Classes
 
                     return false;
                 }
-
+                else
                 {
                     return false;
                 }
@@ -162,7 +162,7 @@ namespace JallaTia.Classes
                     });
                     return false;
                 }
-
+                else
                 {
                     ClassExceptions.exception(exception, "");
                     new WindowsService().WriteOnServiceErrorLogFile(new WindowsService().GetServiceExceptionFilePath(callFromUI),

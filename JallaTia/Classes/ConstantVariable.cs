@@ -71,11 +71,7 @@ namespace JallaTia.Classes
                     if (!File.Exists(filePath))
                         File.WriteAllText(filePath, "Data Source=.;Initial Catalog=BackupManager;user id=backup_user;Password=YOUR_DB_PASSWORD;");
 
-                    var readConDb = File.ReadAllLines(filePath);
-
-                    var conDb = readConDb[0];
-
-                    dbConStr = conDb;
+                    dbConStr = File.ReadAllLines(filePath)[0];
 
                     return dbConStr;
                 }

@@ -908,8 +908,7 @@ namespace JallaTia.Classes
 
                 foreach (XmlNode xmlinfo in listnodes)
                 {
-                    var idNodeLast = xmlinfo.LastChild.Attributes["ID"].Value;
-                    lastId = idNodeLast;
+                    lastId = xmlinfo.LastChild.Attributes["ID"].Value;
                 }
 
                 if (!string.IsNullOrEmpty(lastId))

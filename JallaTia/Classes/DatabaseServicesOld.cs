@@ -657,7 +657,6 @@ namespace JallaTia.Classes
                 string PathDBLogFile = ConstantVariable.PathDBLog;
                 if (File.Exists(PathDBLogFile))
                 {
-                    List<string> allLog = new List<string>();
                     string lastIDFromLog = "";
                     XmlDocument doc = new XmlDocument();
                     doc.Load(PathDBLogFile);
@@ -671,10 +670,9 @@ namespace JallaTia.Classes
 
                     //در صورتی که آخرین عملیات بکاپ پیدا شود محتوای زیر اجرا می شود
                     //و اطلاعات آن گزارش بدست می آید
-                    if (!(string.IsNullOrEmpty(lastIDFromLog)) == true)
+                    if (!string.IsNullOrEmpty(lastIDFromLog))
                     {
-                        XmlNodeList Allnodes1 = doc.SelectNodes("//AllLog");
-                        foreach (XmlNode AllLognode in Allnodes1)
+                        foreach (XmlNode AllLognode in Allnodes)
                         {
                             XmlNodeList GetnodeforID = doc.SelectNodes("//AllLog/Log");
                             foreach (XmlNode item in GetnodeforID)
@@ -724,8 +722,6 @@ namespace JallaTia.Classes
             List<HistoryModel> lastLog = new List<HistoryModel>();
             try
             {
-                List<HistoryModel> listLog = new
-List<HistoryModel>();
                 string PathDBLogFile = ConstantVariable.PathDBLog;
                 if (!File.Exists(PathDBLogFile))
                 {
@@ -780,7 +776,6 @@ List<HistoryModel>();
             List<HistoryModel> listLog = new List<HistoryModel>();
             try
             {
-                List<HistoryModel> lastLog = new List<HistoryModel>();
                 string PathDBLogFile = ConstantVariable.PathDBLog;
 
                 if (!File.Exists(PathDBLogFile)) return listLog;

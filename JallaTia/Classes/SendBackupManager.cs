@@ -299,7 +299,7 @@ namespace JallaTia.Classes
                             {
                                 csSendFile.lstPath.AddRange(zipPaths);
                                 if (ConstantVariable.IsSaveEventInService) new ServiceLogEvents().WriteEvent("قبل از ارسال فایل به تلگرام");
-                                (new csSendFile()).SendFile(config.PhoneNumber, config.HashCode, Int32.Parse(config.ApiId), callFromUI);
+                                new csSendFile().SendFile(config.PhoneNumber, config.HashCode, Int32.Parse(config.ApiId), callFromUI);
                                 if (ConstantVariable.IsSaveEventInService) new ServiceLogEvents().WriteEvent("بعد از ارسال فایل به تلگرام");
                                 return true;
                             }

@@ -23,18 +23,18 @@ namespace JallaTia.WpfClasses.DatabaseManager
         {
             try
             {
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     lbMainLog.Items.Add(new HistoryModel { BackupDate = history.BackupDate, HistoryID = history.HistoryID, Status = history.Status });
-                }));
+                });
             }
             catch (Exception ex)
             {
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ClassExceptions.exception(ex, "");
                     csGartevelMessageBox.Show(ex.Message, "", System.Windows.MessageBoxButton.OK);
-                }));
+                });
 
             }
         }
@@ -63,19 +63,19 @@ namespace JallaTia.WpfClasses.DatabaseManager
         {
             try
             {
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     if (ProgressBarValue != null)
                         ProgressBarValue.Value = ValueProcess;
-                }));
+                });
             }
             catch (Exception ex)
             {
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ClassExceptions.exception(ex, "");
                     csGartevelMessageBox.Show(ex.Message, "", System.Windows.MessageBoxButton.OK);
-                }));
+                });
 
             }
         }

@@ -24,12 +24,12 @@ namespace JallaTia.WpfClasses.GartevelMessageBox
         #region version4
         public static MessageBoxResult Show(string messageBoxText, string caption = "", MessageBoxButton button = MessageBoxButton.OK)
         {
-            Application.Current.Dispatcher.Invoke((Action)(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 winGartevelMessageBox GartevelMessageBox = new winGartevelMessageBox(messageBoxText, caption, button);
                 rs = MessageBoxResult.None;
                 GartevelMessageBox.ShowDialog();
-            }));
+            });
             return rs;
         }
 

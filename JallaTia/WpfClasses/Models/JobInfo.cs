@@ -6,7 +6,7 @@ namespace JallaTia.WpfClasses.Models
     {
         public JobInfo()
         {
-            SendDatabaseBackupModel = new List<Models.SendBackupModel>();
+            SendDatabaseBackupModel = new List<SendBackupModel>();
         }
 
         public long JobInfoId { get; set; }

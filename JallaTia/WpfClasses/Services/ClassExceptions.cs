@@ -24,11 +24,6 @@ namespace JallaTia.WpfClasses.Services
             {
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    string totalException = DateTime.Now.ToString() + "   Exception type :" + ex.GetType() + Environment.NewLine +
-                        DateTime.Now.ToString() + "   Exception message: " +
-                        ex.Message + Environment.NewLine + DateTime.Now.ToString() +
-                        "   Stack trace: " + ex.StackTrace + Environment.NewLine;
-
                     ObjController.AddNewExceptionInformation(ex);
                 }
                 ));

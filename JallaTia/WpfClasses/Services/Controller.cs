@@ -80,7 +80,6 @@ namespace JallaTia.WpfClasses.Services
         public string GetExceptionsInformation()
         {
             string ExceptionInformation = string.Empty;
-            ;
             try
             {
                 StreamReader streamReader = new StreamReader(_fileName);

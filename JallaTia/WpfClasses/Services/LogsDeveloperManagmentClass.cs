@@ -152,7 +152,7 @@ namespace JallaTia.WpfClasses.Services
                         if (end < start)
                             continue;
                         int length = end - start;
-                        string contents = item.ToString().Substring(start, length);
+                        string contents = item.Substring(start, length);
                         if (!string.IsNullOrEmpty(contents))
                         {
                             LogFoot.Add(item);
@@ -172,7 +172,7 @@ namespace JallaTia.WpfClasses.Services
                         if (end < start)
                             continue;
                         int length = end - start;
-                        string contents = item.ToString().Substring(start, length);
+                        string contents = item.Substring(start, length);
                         if (!string.IsNullOrEmpty(contents))
                         {
                             LogFoot.Add(item);

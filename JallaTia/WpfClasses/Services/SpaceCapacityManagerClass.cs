@@ -38,11 +38,11 @@ namespace JallaTia.WpfClasses.Services
             catch (Exception ex)
             {
                 //---به علت اختلاف رنگ ریسورس برنامه و کتابخانه ------
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ClassExceptions.exception(ex, "");
                     csGartevelMessageBox.Show(ex.Message, "", System.Windows.MessageBoxButton.OK);
-                 }));
+                 });
                 ResultRemainInSpaceUserAndPercentage = 0;
             }
             return ResultRemainInSpaceUserAndPercentage;
@@ -62,19 +62,18 @@ namespace JallaTia.WpfClasses.Services
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     var result = response.Content;
-                    var intresult = Int32.Parse(result);
-                    return intresult;
+                    return Int32.Parse(result);
                 }
 
             }
             catch (Exception ex)
             {
                 //---به علت اختلاف رنگ ریسورس برنامه و کتابخانه ------
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ClassExceptions.exception(ex, "");
                     csGartevelMessageBox.Show(ex.Message, "", System.Windows.MessageBoxButton.OK);
-                }));
+                });
                 ResultSpace = 0;
             }
             return ResultSpace;

@@ -101,7 +101,6 @@ namespace JallaTia.WpfClasses.WindowPage
 
             txbYourEmail.Text = "";
             txbPassword.Password = "";
-            txbYourEmail.Text = "";
             Services.EmailClass emailClass = new Services.EmailClass();
             emailClass.RemoveConfig();
         }

@@ -33,8 +33,7 @@ namespace JallaTia.WpfClasses.WindowPage
                 {
                     // The code is the first five characters of a new GUID in its default format,
                     // which are five lowercase hex digits such as "3f2a9".
-                    Guid g = Guid.NewGuid();
-                    var SerialNumber = g.ToString().Substring(0, 5);
+                    var SerialNumber = Guid.NewGuid().ToString().Substring(0, 5);
                     var result = new ConnectToApi().SendSms(" شماره سریال جهت ثبت شماره موبایل در بکاپ منیجر:   "+SerialNumber, txtPhoneNumber.Text, true);
                     // The code and number are kept only when SendSms returns a non-empty result.
                     // Otherwise Save still compares against the previous code, or none.

@@ -27,8 +27,7 @@ namespace JallaTia.WpfClasses.WindowPage
                     // box stays empty.
                     if(telegramConfig.PhoneNumber.StartsWith("0098"))
                     {
-                        var model = "0" + telegramConfig.PhoneNumber.Substring(4);
-                        txbSelectTellNumber.Text = model;
+                        txbSelectTellNumber.Text = "0" + telegramConfig.PhoneNumber.Substring(4);
                     }
                     else
                     {

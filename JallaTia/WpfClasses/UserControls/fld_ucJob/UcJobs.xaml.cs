@@ -707,7 +707,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
             Task.Run(() =>
             {
                 var con = new ConnectToApi();
-                var res = con.SendJobInfo(ConstantVariable.Email, jobInfo);
+                con.SendJobInfo(ConstantVariable.Email, jobInfo);
             });
         }
 

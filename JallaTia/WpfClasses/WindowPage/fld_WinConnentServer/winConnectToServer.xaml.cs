@@ -31,7 +31,6 @@ namespace JallaTia.WpfClasses.WindowPage.fld_WinConnentServer
                 // Every Save attempt first clears UserName and Pass, so a failed check leaves them
                 // empty. ServerName keeps its earlier value.
                 Pass = UserName = "";
-                UserName = "";
                 // The password comes from the PasswordBox Password property, not a Text binding.
                 if (ConnectToServer.IsValidServer(txtServerName.Text, txtUserName.Text, txtPassword.Password))
                 {

@@ -65,9 +65,6 @@ namespace JallaTia.WpfClasses.WindowPage.fld_WinSelectDataBase
             try
             {
                 lsbSelectDatabase.ItemsSource = new ShowInstancesDatabase().GetAllDatabaseInSqlServer(NameServer, UserName, Password, false);
-                foreach (var item in lsbSelectDatabase.ItemsSource)
-                {
-                }
             }
             catch (Exception e1)
             {
