@@ -194,9 +194,9 @@ namespace JallaTia.Classes
             {
                 using (var dbCon = new BackupManagerContext())
                 {
-                    foreach (var setting in dbCon.Task)
+                    foreach (var task in dbCon.Task)
                     {
-                        setting.IsSendSms
+                        task.IsSendSms
                             = IsSendSms;
                     }
                     dbCon.SaveChanges();
@@ -256,13 +256,13 @@ namespace JallaTia.Classes
                 LogsDeveloperManagmentClass.CreateLogEvents("Save Empty Task", LogsDeveloperManagmentClass.Args());
                 using (var dbcon = new BackupManagerContext())
                 {
-                    int x = CreateIDForEachTask();
+                    int taskId = CreateIDForEachTask();
 
                     var taskModel = new TaskModel
                     {
 
-                        TaskID = x,
-                        TaskTitle = "وظیفه شماره " + x,
+                        TaskID = taskId,
+                        TaskTitle = "وظیفه شماره " + taskId,
                         IsBackupFromSql = true,
                         DatabaseList = null,
                         Gartevel6SendTOEmail = false,
@@ -772,15 +772,15 @@ namespace JallaTia.Classes
                     foreach (XmlNode xmlinfo in listnodes)
                     {
                         var idNodeSelect = xmlreader.SelectNodes("//AllLog/Log");
-                        var temp = new List<int>();
+                        var ids = new List<int>();
                         foreach (XmlNode nodeattr in idNodeSelect)
                         {
                             var id = int.Parse(nodeattr.Attributes["ID"].Value);
-                            temp.Add(id);
+                            ids.Add(id);
                         }
 
                         // Id of new attribute in end of file
-                        var maxId = temp.OrderByDescending(x => x).FirstOrDefault();
+                        var maxId = ids.OrderByDescending(x => x).FirstOrDefault();
 
                         var currentID = maxId + 1;
 
@@ -976,22 +976,22 @@ namespace JallaTia.Classes
                     var xmlList = xmlRoot.ChildNodes;
                     foreach (XmlNode xmlChild in xmlList)
                     {
-                        var famemode = new HistoryModel();
-                        famemode.HistoryID = int.Parse(xmlChild.Attributes["ID"].Value);
-                        famemode.Status = xmlChild.Attributes["Status"].Value == "True" ? "Full Sql" : "Error Sql";
-                        famemode.BackupDate = DateTime.Parse(xmlChild.Attributes["DateTimeCteate"].Value);
+                        var history = new HistoryModel();
+                        history.HistoryID = int.Parse(xmlChild.Attributes["ID"].Value);
+                        history.Status = xmlChild.Attributes["Status"].Value == "True" ? "Full Sql" : "Error Sql";
+                        history.BackupDate = DateTime.Parse(xmlChild.Attributes["DateTimeCteate"].Value);
 
                         if (!bool.Parse(xmlChild.Attributes["IsBackupFromSql"].Value) && bool.Parse(xmlChild.Attributes["Status"].Value))
                         {
-                            famemode.Status = "Full App";
+                            history.Status = "Full App";
                         }
                         else if (!bool.Parse(xmlChild.Attributes["IsBackupFromSql"].Value) &&
                                  !bool.Parse(xmlChild.Attributes["Status"].Value))
                         {
-                            famemode.Status = "Error Sql";
+                            history.Status = "Error Sql";
                         }
 
-                        logListXml.Add(famemode);
+                        logListXml.Add(history);
                     }
                 }
             }
@@ -1024,22 +1024,22 @@ namespace JallaTia.Classes
                     var xmlList = xmlRoot.ChildNodes;
                     foreach (XmlNode xmlChild in xmlList)
                     {
-                        var famemode = new HistoryModel();
-                        famemode.HistoryID = int.Parse(xmlChild.Attributes["ID"].Value);
-                        famemode.Status = xmlChild.Attributes["Status"].Value == "True" ? "Full Sql" : "Error Sql";
-                        famemode.BackupDate = DateTime.Parse(xmlChild.Attributes["DateTimeCteate"].Value);
+                        var history = new HistoryModel();
+                        history.HistoryID = int.Parse(xmlChild.Attributes["ID"].Value);
+                        history.Status = xmlChild.Attributes["Status"].Value == "True" ? "Full Sql" : "Error Sql";
+                        history.BackupDate = DateTime.Parse(xmlChild.Attributes["DateTimeCteate"].Value);
 
                         if (!bool.Parse(xmlChild.Attributes["IsBackupFromSql"].Value) && bool.Parse(xmlChild.Attributes["Status"].Value))
                         {
-                            famemode.Status = "Full App";
+                            history.Status = "Full App";
                         }
                         else if (!bool.Parse(xmlChild.Attributes["IsBackupFromSql"].Value) &&
                                  !bool.Parse(xmlChild.Attributes["Status"].Value))
                         {
-                            famemode.Status = "Error Sql";
+                            history.Status = "Error Sql";
                         }
 
-                        logListXml.Add(famemode);
+                        logListXml.Add(history);
                     }
                 }
 

@@ -470,9 +470,9 @@ namespace JallaTia.Classes
                     date.Value = CreateBackUpTime.ToString("yyyy/MM/dd hh:mm:ss tt");
                     headerBackupNode.Attributes.Append(date);
 
-                    XmlAttribute time = doc.CreateAttribute("Status");
-                    time.Value = State.ToString();
-                    headerBackupNode.Attributes.Append(time);
+                    XmlAttribute status = doc.CreateAttribute("Status");
+                    status.Value = State.ToString();
+                    headerBackupNode.Attributes.Append(status);
 
                     XmlAttribute TaskLogName = doc.CreateAttribute("TaskName");
                     TaskLogName.Value = TaskName;
@@ -543,13 +543,13 @@ namespace JallaTia.Classes
                     foreach (XmlNode node in Allnodes)
                     {
                         XmlNodeList GetnodeforID = doc.SelectNodes("//AllLog/Log");
-                        List<int> treeItem = new List<int>();
+                        List<int> ids = new List<int>();
                         foreach (XmlNode item in GetnodeforID)
                         {
-                            var ids = int.Parse(item.Attributes["ID"].Value);
-                            treeItem.Add(ids);
+                            var id = int.Parse(item.Attributes["ID"].Value);
+                            ids.Add(id);
                         }
-                        int maxId = treeItem.OrderByDescending(x => x).FirstOrDefault();
+                        int maxId = ids.OrderByDescending(x => x).FirstOrDefault();
                         int newId = maxId + 1;
 
                         XmlNode headerBackupNode = doc.CreateElement("Log");
@@ -564,9 +564,9 @@ namespace JallaTia.Classes
                         date.Value = CreateBackUpTime.ToString();
                         headerBackupNode.Attributes.Append(date);
 
-                        XmlAttribute time = doc.CreateAttribute("Status");
-                        time.Value = State.ToString();
-                        headerBackupNode.Attributes.Append(time);
+                        XmlAttribute status = doc.CreateAttribute("Status");
+                        status.Value = State.ToString();
+                        headerBackupNode.Attributes.Append(status);
 
                         XmlAttribute TaskLogName = doc.CreateAttribute("TaskName");
                         TaskLogName.Value = TaskName;

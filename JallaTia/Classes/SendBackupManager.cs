@@ -35,11 +35,11 @@ namespace JallaTia.Classes
                         {
                             foreach (SendBackupModel myFile in backups)
                             {
-                                var fiz_Size = new FileInfo(myFile.ZipPath).Length;
+                                var fileSize = new FileInfo(myFile.ZipPath).Length;
 
-                                if (ConstantVariable.IsSaveEventInService) new ServiceLogEvents().WriteEvent("حجم فایل فشرده شده : " + fiz_Size.ToString());
+                                if (ConstantVariable.IsSaveEventInService) new ServiceLogEvents().WriteEvent("حجم فایل فشرده شده : " + fileSize.ToString());
 
-                                if (fiz_Size < remainSpaceOnCloud) // اگر سایز فایل کمتر از حجم باقیمانده روی ابر بود
+                                if (fileSize < remainSpaceOnCloud) // اگر سایز فایل کمتر از حجم باقیمانده روی ابر بود
                                 {
                                     var hash = new CheckSum().CalculateHash(myFile);
                                     if (ConstantVariable.IsSaveEventInService) new ServiceLogEvents().WriteEvent("CheckSum --- Hash :" + hash);
@@ -78,7 +78,7 @@ namespace JallaTia.Classes
                                         request.AddParameter("Email", email);
                                         var result = client.Execute(request);
 
-                                        if (result.StatusCode == System.Net.HttpStatusCode.OK && new ConnectToApi().GetRemainingSpaceUser(email) * 1024 * 1024 > fiz_Size)
+                                        if (result.StatusCode == System.Net.HttpStatusCode.OK && new ConnectToApi().GetRemainingSpaceUser(email) * 1024 * 1024 > fileSize)
                                         {
                                             var sent = backups.Take(backups.IndexOf(myFile)).ToList();
                                             return SendToServer(backups.Skip(sent.Count).ToList(), email, isSendMessageToTelegram, jobInfo, callFromUI, IsSendSms, CustomMessage, Token) && sent.All(m => m.SendToServer_Successfull);
@@ -201,9 +201,9 @@ namespace JallaTia.Classes
                     {
                         foreach (SendBackupModel myFile in backups)
                         {
-                            var fiz_Size = new FileInfo(myFile.ZipPath).Length;
-                            if (ConstantVariable.IsSaveEventInService) new ServiceLogEvents().WriteEvent("حجم فایل فشرده شده : " + fiz_Size.ToString());
-                            if (fiz_Size > 24000000)
+                            var fileSize = new FileInfo(myFile.ZipPath).Length;
+                            if (ConstantVariable.IsSaveEventInService) new ServiceLogEvents().WriteEvent("حجم فایل فشرده شده : " + fileSize.ToString());
+                            if (fileSize > 24000000)
                             {
                                 if (ConstantVariable.IsSaveEventInService) new ServiceLogEvents().WriteEvent("حجم فایل فشرده ارسالی برای ایمیل بزرگتر از 24 می باشد");
                                 new Notification().SendEmailAndSms("فایل پشتیبان ارسال نشد", "حجم فایل پشتیبان فشرده شده بیش از حد مجاز برای ارسال به ایمیل بود", true);

@@ -212,13 +212,13 @@ namespace JallaTia.Classes
                                 }
                                 catch
                                 {
-                                    ServiceController gartevel2 = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == "GartevelBackup");
-                                    if (gartevel2 != null)
+                                    ServiceController reinstalled = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == "GartevelBackup");
+                                    if (reinstalled != null)
                                     {
-                                        while (gartevel2.Status != ServiceControllerStatus.Running)
+                                        while (reinstalled.Status != ServiceControllerStatus.Running)
                                         {
                                             Thread.Sleep(1000);
-                                            gartevel2.Refresh();
+                                            reinstalled.Refresh();
                                         }
                                     }
                                 }
@@ -281,29 +281,29 @@ namespace JallaTia.Classes
                                     {
                                         Thread.Sleep(1000);
                                     }
-                                    ServiceController gartevel2 = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == "GartevelBackup");
-                                    if (gartevel2 != null)
+                                    ServiceController reinstalled = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == "GartevelBackup");
+                                    if (reinstalled != null)
                                     {
                                         sw.WriteLine("BackupService.exe start");
-                                        gartevel2.WaitForStatus(ServiceControllerStatus.Running);
-                                        gartevel2.Refresh();
+                                        reinstalled.WaitForStatus(ServiceControllerStatus.Running);
+                                        reinstalled.Refresh();
 
-                                        while (gartevel2.Status != ServiceControllerStatus.Running)
+                                        while (reinstalled.Status != ServiceControllerStatus.Running)
                                         {
                                             Thread.Sleep(1000);
-                                            gartevel2.Refresh();
+                                            reinstalled.Refresh();
                                         }
                                     }
                                 }
                                 catch
                                 {
-                                    ServiceController gartevel2 = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == "GartevelBackup");
-                                    if (gartevel2 != null)
+                                    ServiceController reinstalled = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == "GartevelBackup");
+                                    if (reinstalled != null)
                                     {
-                                        while (gartevel2.Status != ServiceControllerStatus.Running)
+                                        while (reinstalled.Status != ServiceControllerStatus.Running)
                                         {
                                             Thread.Sleep(1000);
-                                            gartevel2.Refresh();
+                                            reinstalled.Refresh();
                                         }
                                     }
                                 }

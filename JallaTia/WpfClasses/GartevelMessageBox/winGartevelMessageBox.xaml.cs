@@ -15,17 +15,17 @@ namespace JallaTia.WpfClasses.GartevelMessageBox
     {
         private Boolean FlagDefault = true;
 
-        public winGartevelMessageBox(UserControl Option, Boolean b)//for Options
+        public winGartevelMessageBox(UserControl Option, Boolean userAccess)//for Options
         {
             InitializeComponent();
             var optionContent = Option.Content;
             Option.Content = null;
             this.OptionContainerControl.Content = optionContent;
-            if (!b)
+            if (!userAccess)
                 (this.OptionContainerControl.Content as UIElement).IsEnabled = false; 
             
-            string[] sa = Option.Tag.ToString().Split(new char[] { '_' });
-            this.txtOptionMessage.Text = sa[1];
+            string[] tagParts = Option.Tag.ToString().Split(new char[] { '_' });
+            this.txtOptionMessage.Text = tagParts[1];
 
             this.btnOk.Visibility = System.Windows.Visibility.Visible;
             this.btnOk.Focus();

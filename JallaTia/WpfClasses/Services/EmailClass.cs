@@ -109,10 +109,10 @@ namespace JallaTia.WpfClasses.Services
             }
             catch (SmtpException ex)
             {
-                var result1 = csGartevelMessageBox.Show(" ابتدا از صحت آدرس و رمز ایمیل خود اطمینان حاصل کنید در غیر اینصورت ایمیل شما اجازه دسترسی برنامه را محدود کرده." +
+                var answer = csGartevelMessageBox.Show(" ابتدا از صحت آدرس و رمز ایمیل خود اطمینان حاصل کنید در غیر اینصورت ایمیل شما اجازه دسترسی برنامه را محدود کرده." +
                     "ابتدا با مرورگر خود وارد حساب کاربری خود شده سپس کلید تایید را زده و از جیمیل خود اجازه را صادر کنید", "عدم اتصال",
                     System.Windows.MessageBoxButton.YesNo, MessageBoxImage.Information);
-                if (result1.ToString() == "Yes")
+                if (answer.ToString() == "Yes")
                 {
                     Process.Start("https://myaccount.google.com/lesssecureapps");
                 }

@@ -11,10 +11,10 @@ namespace JallaTia.WpfClasses.Services
         {
             try
             {
-                PersianCalendar BackupDateFull = new PersianCalendar();
-                string dateBackup = BackupDateFull.GetYear(NewDate ?? DateTime.Now) + "-" + BackupDateFull.GetMonth(NewDate ?? DateTime.Now) + "-" +
-                                    BackupDateFull.GetDayOfMonth(NewDate ?? DateTime.Now) + "_"
-                                    + BackupDateFull.GetHour(NewDate ?? DateTime.Now) + "-" + BackupDateFull.GetMinute(NewDate ?? DateTime.Now);
+                PersianCalendar calendar = new PersianCalendar();
+                string dateBackup = calendar.GetYear(NewDate ?? DateTime.Now) + "-" + calendar.GetMonth(NewDate ?? DateTime.Now) + "-" +
+                                    calendar.GetDayOfMonth(NewDate ?? DateTime.Now) + "_"
+                                    + calendar.GetHour(NewDate ?? DateTime.Now) + "-" + calendar.GetMinute(NewDate ?? DateTime.Now);
                 return dateBackup;
 
 

@@ -12,8 +12,8 @@ namespace JallaTia.WpfClasses.UserControls
     /// </summary>
     public partial class ucSelectedDBInstance : UserControl
     {
-        bool _FreeVersionversion = false;
-        bool _GoldVersuin = false;
+        bool _FreeVersion = false;
+        bool _GoldVersion = false;
         bool _SilverVersion = false;
         public bool IsInistalState = true;
         public bool SendServer = false;
@@ -39,8 +39,8 @@ namespace JallaTia.WpfClasses.UserControls
             {
                 chkSendToserver.Visibility = Visibility.Collapsed;
             }
-            this._FreeVersionversion = freeVersion;
-            this._GoldVersuin = IsGoldVersion;
+            this._FreeVersion = freeVersion;
+            this._GoldVersion = IsGoldVersion;
             this._SilverVersion = IsSilverVersion;
         }
 
@@ -56,7 +56,7 @@ namespace JallaTia.WpfClasses.UserControls
                 }
                 else
                 {
-                    if (_FreeVersionversion)
+                    if (_FreeVersion)
                     {
                         csGartevelMessageBox.Show("انتقال به سرور در نسخه برنزی ممکن نیست"); return;
                     }
@@ -107,7 +107,7 @@ namespace JallaTia.WpfClasses.UserControls
                 {
                     bool result = new ConnectionTelegram().IsConnectTelegram();
 
-                    if (_FreeVersionversion)
+                    if (_FreeVersion)
                     {
                         chkSendToTelegram.IsChecked = false;
                         SendTelegram = false;
@@ -137,7 +137,7 @@ namespace JallaTia.WpfClasses.UserControls
             try
             {
                 LogsDeveloperManagmentClass.CreateLogEvents("", LogsDeveloperManagmentClass.Args());
-                if (_FreeVersionversion)
+                if (_FreeVersion)
                 {
                     csGartevelMessageBox.Show(" .ابتدا از منوی تنظیمات،به تلگرام متصل شوید");
                     return;
@@ -166,7 +166,7 @@ namespace JallaTia.WpfClasses.UserControls
                 }
                 else
                 {
-                    if (_FreeVersionversion)
+                    if (_FreeVersion)
                     {
                         chkSendToEmail.IsChecked = false;
                         csGartevelMessageBox.Show("انتقال به ایمیل در نسخه برنزی ممکن نیست"); return;

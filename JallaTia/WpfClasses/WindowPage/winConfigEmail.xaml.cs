@@ -24,14 +24,14 @@ namespace JallaTia.WpfClasses.WindowPage
         {
             Services.EmailClass emailClass = new Services.EmailClass();
             string SenderAddress = txbYourEmail.Text + EmailSecondPart.Text;
-            bool isoks = emailClass.IsValid(SenderAddress);
-            if (isoks)
+            bool isValid = emailClass.IsValid(SenderAddress);
+            if (isValid)
             {
 
                 // Sends a test message from the address to itself with the entered password.
                 // Nothing is stored by this check.
-                bool isok = emailClass.AllowLessSecureGmail(SenderAddress, SenderAddress, "GartevelBackupManager", "Check Valid Email Config From BackupManager Application.", txbPassword.Password);
-                if (isok)
+                bool isSent = emailClass.AllowLessSecureGmail(SenderAddress, SenderAddress, "GartevelBackupManager", "Check Valid Email Config From BackupManager Application.", txbPassword.Password);
+                if (isSent)
                 {
                     csGartevelMessageBox.Show(" .ایمیل اعتبارسنجی با موفقیت ارسال شد", "", MessageBoxButton.OK);
                 }
@@ -50,13 +50,13 @@ namespace JallaTia.WpfClasses.WindowPage
         {
             Services.EmailClass emailClass = new Services.EmailClass();
             string SenderAddress = txbYourEmail.Text + EmailSecondPart.Text;
-            bool isok = emailClass.IsValid(SenderAddress);
-            if (isok)
+            bool isValid = emailClass.IsValid(SenderAddress);
+            if (isValid)
             {
 
                 // The config is stored only after the same self-addressed test send succeeds.
-                bool isok2 = emailClass.AllowLessSecureGmail(SenderAddress, SenderAddress, "BackupManager", "Check Valid Email Config From BackupManager Application.", txbPassword.Password);
-                if (isok2)
+                bool isSent = emailClass.AllowLessSecureGmail(SenderAddress, SenderAddress, "BackupManager", "Check Valid Email Config From BackupManager Application.", txbPassword.Password);
+                if (isSent)
                 {
                     emailClass.SaveOrEditConfig(txbPassword.Password, SenderAddress, SenderAddress);
                     csGartevelMessageBox.Show(" .ذخیره سازی موفقیت آمیز بود", "", MessageBoxButton.OK);
@@ -83,8 +83,8 @@ namespace JallaTia.WpfClasses.WindowPage
                 if (configmail == null) { return; }
                 // Only the text before the first '@' goes back into the box, because the domain
                 // comes from the fixed box. An address without '@' fills the box whole.
-                string[] md = configmail.SenderAddress.Split('@');
-                txbYourEmail.Text = md[0];
+                string[] addressParts = configmail.SenderAddress.Split('@');
+                txbYourEmail.Text = addressParts[0];
                 txbPassword.Password = configmail.Password;
             }
             catch (Exception ex)

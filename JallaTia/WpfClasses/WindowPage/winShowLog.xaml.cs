@@ -29,19 +29,19 @@ namespace JallaTia.WpfClasses.WindowPage
             try
             {
                 Log logClass = new DatabaseServices().GetOneLog(historyID.ToString());
-                long num = 0;
-                long num2 = 0;
+                long totalSize = 0;
+                long totalSizeInMB = 0;
                 foreach (SizeFileModel item in logClass.FileSizeAndNameList)
                 {
-                    num += item.SizeFile;
+                    totalSize += item.SizeFile;
                 }
                 // The total is divided by 1,000,000 with the fraction dropped. For example,
                 // 2,500,000 shows as "MB 2", and anything under 1,000,000 shows 0.
-                if (num != 0)
+                if (totalSize != 0)
                 {
-                    num2 = num / 1000000;
+                    totalSizeInMB = totalSize / 1000000;
                 }
-                txbAllSizeFile.Text = "MB " + num2;
+                txbAllSizeFile.Text = "MB " + totalSizeInMB;
                 txbBackupdate.Text = logClass.CteateDate.ToString("yyyy/MM/dd");
                 txbNameTask.Text = logClass.TaskName;
                 // Success with the SQL flag shows "SQL Backup", success without it shows
@@ -92,16 +92,16 @@ namespace JallaTia.WpfClasses.WindowPage
                     lsbSourcePath.ItemsSource = logClass.DatabaseNameList;
                     txbdetailsFiles.Foreground = new SolidColorBrush(Colors.Green);
                 }
-                foreach (SizeFileModel item2 in logClass.FileSizeAndNameList)
+                foreach (SizeFileModel item in logClass.FileSizeAndNameList)
                 {
                     // Each size is divided by 1000 with truncation to match the " KB" suffix in
                     // the template, so 1,999 shows as 1. New models are built, so the log's own
                     // list keeps its values.
-                    long sizeFile = item2.SizeFile / 1000;
+                    long sizeFile = item.SizeFile / 1000;
                     list.Add(new SizeFileModel
                     {
                         SizeFile = sizeFile,
-                        FileName = item2.FileName
+                        FileName = item.FileName
                     });
                 }
                 lsbBackupFileAdnName.ItemsSource = list;

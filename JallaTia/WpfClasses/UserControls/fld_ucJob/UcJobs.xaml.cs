@@ -190,13 +190,13 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
             {
                 if (!string.IsNullOrEmpty(Password) && !string.IsNullOrEmpty(UserName) && !string.IsNullOrEmpty(NameServer))
                 {
-                    winSelectionDataBase win1 = new winSelectionDataBase();
-                    win1.NameServer = NameServer;
-                    win1.UserName = UserName;
-                    win1.Password = Password;
-                    win1.ShowDialog();
+                    winSelectionDataBase win = new winSelectionDataBase();
+                    win.NameServer = NameServer;
+                    win.UserName = UserName;
+                    win.Password = Password;
+                    win.ShowDialog();
 
-                    lstSelectedDatabase = win1.lstSelectedDatabase;
+                    lstSelectedDatabase = win.lstSelectedDatabase;
                     if (lstSelectedDatabase.Count > 0)
                     {
                         lstAllInstance.Items.Clear();
@@ -245,8 +245,8 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
                             {
                                 model.chkSendToserver.IsChecked = false;
                             }
-                            var lstConfig = new EmailClass().LoadConfig();
-                            if (lstConfig != null)
+                            var emailConfig = new EmailClass().LoadConfig();
+                            if (emailConfig != null)
                             {
                                 model.chkSendToEmail.IsChecked = item.SendToEmail;
                             }
@@ -683,8 +683,8 @@ namespace JallaTia.WpfClasses.UserControls.fld_ucJob
 
 
 
-                var newDatabaseManager = new DatabaseServices().GetLastIDAddDateFromLog();
-                ConstantVariable.LogManager.AddLog(new HistoryModel() { BackupDate = newDatabaseManager.BackupDate, HistoryID = newDatabaseManager.HistoryID, Status = newDatabaseManager.Status });
+                var lastLog = new DatabaseServices().GetLastIDAddDateFromLog();
+                ConstantVariable.LogManager.AddLog(new HistoryModel() { BackupDate = lastLog.BackupDate, HistoryID = lastLog.HistoryID, Status = lastLog.Status });
                 ConstantVariable.LogManager.GetPercentagProcessBar((new SpaceCapacityManagerClass().GetSpace(ConstantVariable.Email)) - (new SpaceCapacityManagerClass().GetRemainingSpaceUserAndPercentage(ConstantVariable.Email)));
                 btnStart.Dispatcher.Invoke(() =>
                 {

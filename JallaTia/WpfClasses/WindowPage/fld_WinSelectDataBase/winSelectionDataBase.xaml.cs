@@ -39,9 +39,9 @@ namespace JallaTia.WpfClasses.WindowPage.fld_WinSelectDataBase
                 lsbSelectDatabase.ItemsSource = null;
                 lsbSelectDatabase.ItemsSource = new ShowInstancesDatabase().GetAllDatabaseInSqlServer(NameServer, UserName, Password, true);
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                JallaTia.WpfClasses.Services.ClassExceptions.exception(e1, "");
+                JallaTia.WpfClasses.Services.ClassExceptions.exception(ex, "");
 
             }
         }
@@ -53,9 +53,9 @@ namespace JallaTia.WpfClasses.WindowPage.fld_WinSelectDataBase
                 lsbSelectDatabase.ItemsSource = null;
                 lsbSelectDatabase.ItemsSource = new ShowInstancesDatabase().GetAllDatabaseInSqlServer(NameServer, UserName, Password, false);
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                JallaTia.WpfClasses.Services.ClassExceptions.exception(e1, "");
+                JallaTia.WpfClasses.Services.ClassExceptions.exception(ex, "");
 
             }
         }
@@ -66,9 +66,9 @@ namespace JallaTia.WpfClasses.WindowPage.fld_WinSelectDataBase
             {
                 lsbSelectDatabase.ItemsSource = new ShowInstancesDatabase().GetAllDatabaseInSqlServer(NameServer, UserName, Password, false);
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                Services.ClassExceptions.exception(e1, "");
+                Services.ClassExceptions.exception(ex, "");
             }
         }
 
