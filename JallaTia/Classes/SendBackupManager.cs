@@ -203,7 +203,7 @@ namespace JallaTia.Classes
                         {
                             var fileSize = new FileInfo(myFile.ZipPath).Length;
                             if (ConstantVariable.IsSaveEventInService) new ServiceLogEvents().WriteEvent("حجم فایل فشرده شده : " + fileSize.ToString());
-                            if (fileSize > 24000000)
+                            if (fileSize > ConstantVariable.SendEmailFileMaxLength)
                             {
                                 if (ConstantVariable.IsSaveEventInService) new ServiceLogEvents().WriteEvent("حجم فایل فشرده ارسالی برای ایمیل بزرگتر از 24 می باشد");
                                 new Notification().SendEmailAndSms("فایل پشتیبان ارسال نشد", "حجم فایل پشتیبان فشرده شده بیش از حد مجاز برای ارسال به ایمیل بود", true);

@@ -156,11 +156,11 @@ namespace JallaTia.WpfClasses.Services
                 password = Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(password), null, DataProtectionScope.LocalMachine));
                 using (BackupManagerContext context = new BackupManagerContext())
                 {
-                    var res = context.Email.FirstOrDefault(m => m.EmailId == 1);
+                    var res = context.Email.FirstOrDefault(m => m.EmailId == ConstantVariable.EmailId);
                     if (res == null) //not existing
                     {
                         EmailModel emailModel = new EmailModel();
-                        emailModel.EmailId = 1;
+                        emailModel.EmailId = ConstantVariable.EmailId;
                         emailModel.Password = password;
                         emailModel.ReceiverAddress = receiver;
                         emailModel.SenderAddress = sender;
@@ -172,7 +172,7 @@ namespace JallaTia.WpfClasses.Services
                         res.SenderAddress = sender;
                         res.Password = password;
                         res.ReceiverAddress = receiver;
-                        res.EmailId = 1;
+                        res.EmailId = ConstantVariable.EmailId;
                     }
                     context.SaveChanges();
                 }
@@ -190,7 +190,7 @@ namespace JallaTia.WpfClasses.Services
             {
                 using (BackupManagerContext context = new BackupManagerContext())
                 {
-                    var res = context.Email.FirstOrDefault(m => m.EmailId == 1);
+                    var res = context.Email.FirstOrDefault(m => m.EmailId == ConstantVariable.EmailId);
                     if (res != null)
                     {
                         try
@@ -219,7 +219,7 @@ namespace JallaTia.WpfClasses.Services
             {
                 using (BackupManagerContext context = new BackupManagerContext())
                 {
-                    var res = context.Email.FirstOrDefault(m => m.EmailId == 1);
+                    var res = context.Email.FirstOrDefault(m => m.EmailId == ConstantVariable.EmailId);
                     context.Email.Remove(res);
                     context.SaveChanges();
                 }
