@@ -95,8 +95,8 @@ namespace BackupManager
                 nIcon.Icon = new System.Drawing.Icon(absoluteImagePath);
                 nIcon.Visible = true;
                 nIcon.Text = "GARTEVEL BACKUP";
-                nIcon.DoubleClick += new EventHandler(menuItem1_Click);
-                nIcon.MouseDown += menuItem3_Click;
+                nIcon.DoubleClick += new EventHandler(nIcon_DoubleClick);
+                nIcon.MouseDown += nIcon_MouseDown;
                 if (ConstantVariable.FreeVersion)
                 {
                     pbStatus.Value = 0;
@@ -151,7 +151,7 @@ namespace BackupManager
             }
         }
 
-        private void menuItem3_Click(object Sender, Forms.MouseEventArgs e)
+        private void nIcon_MouseDown(object Sender, Forms.MouseEventArgs e)
         {
             try
             {
@@ -168,7 +168,7 @@ namespace BackupManager
             }
         }
 
-        private void menuItem1_Click(Object Sender, EventArgs e)
+        private void nIcon_DoubleClick(Object Sender, EventArgs e)
         {
             try
             {
