@@ -139,7 +139,7 @@ namespace JallaTia.WpfClasses.UserControls
                     if (resul.Item1)
                     {
                         string Origanaltext = ((TextBox)sender).Text;
-                        int OriginalNumber = int.Parse(Origanaltext);
+                        int.Parse(Origanaltext);
                         txbHour.Text = "";
                         if (resul.Item2 <= 12)
                         {
@@ -165,7 +165,7 @@ namespace JallaTia.WpfClasses.UserControls
                     if (resul.Item1)
                     {
                         string Origanaltext = ((TextBox)sender).Text;
-                        int OriginalNumber = int.Parse(Origanaltext);
+                        int.Parse(Origanaltext);
                         txbMin.Text = "";
                         if (resul.Item2 <= 59)
                         {
@@ -293,8 +293,7 @@ namespace JallaTia.WpfClasses.UserControls
                 });
                 if (string.IsNullOrEmpty(hour) == false && string.IsNullOrEmpty(min) == false && string.IsNullOrEmpty(AMPM) == false)
                 {
-                    var Time = DateTime.Parse($"{hour}{point}{min}{AMPM}");
-                    return Time;
+                    return DateTime.Parse($"{hour}{point}{min}{AMPM}");
                 }
                 else { return null; }
             }

@@ -78,7 +78,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_Backup
                     var request = new RestRequest("Api/Reports4", Method.DELETE);
                     request.AddParameter("email", ConstantVariable.Email);
                     request.AddParameter("BackupName", BackupRow.FileName);
-                    IRestResponse res = client.Execute(request);
+                    client.Execute(request);
                     grdBackupList.ItemsSource = null;
                     grdBackupList.ItemsSource = LoadBackups();
                 }
@@ -122,7 +122,7 @@ namespace JallaTia.WpfClasses.UserControls.fld_Backup
                         var request = new RestRequest("Api/Reports4", Method.DELETE);
                         request.AddParameter("email", ConstantVariable.Email);
                         request.AddParameter("BackupName", BackupRow.FileName);
-                        IRestResponse res = client.Execute(request);
+                        client.Execute(request);
                     }
                     grdBackupList.ItemsSource = null;
                     grdBackupList.ItemsSource = LoadBackups();
